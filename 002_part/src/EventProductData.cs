@@ -1,0 +1,10 @@
+using System;
+
+[Serializable]
+public class EventProductData : BaseProductData
+{
+	protected override void Consume()
+	{
+		// No-op
+	}
+}

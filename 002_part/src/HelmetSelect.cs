@@ -1,0 +1,81 @@
+using UnityEngine;
+
+public class HelmetSelect : MonoBehaviour
+{
+    [SerializeField]
+    private HelmetCollection _helmetCollection;
+
+    [SerializeField]
+    private Transform _previewContainer;
+
+    string _previewHelemtId;
+
+    /// <summary>
+    /// Shows the helmet matching uniqueId, reusing an existing preview child whose name matches the
+    /// helmet asset and hiding the rest.
+    /// </summary>
+    public void PreviewHelmet(string uniqueId)
+    {
+        if (_helmetCollection == null || _previewContainer == null)
+            return;
+
+        if (string.IsNullOrEmpty(uniqueId))
+            return;
+
+        HelmetItem selectedHelmetItem = null;
+
+        //check if we already have this preview, if yes show that, hide the other
+        foreach (HelmetItem item in _helmetCollection.HelmetItems)
+        {
+            if (!item.UniqueId.Equals(uniqueId))
+                continue;
+
+            selectedHelmetItem = item;
+            break;
+        }
+
+        if (selectedHelmetItem == null)
+            return;
+
+        // Remembered only once the id matches a collection item, so equipping never stores an
+        // unknown id.
+        _previewHelemtId = uniqueId;
+
+        //if we don't we need to instantiate it
+        bool preview_found = false;
+        foreach (Transform preview in _previewContainer)
+        {
+            if (preview.name.Equals(selectedHelmetItem.Helmet.name))
+            {
+                preview_found = true;
+                preview.gameObject.SetActive(true);
+            }
+            else
+            {
+                preview.gameObject.SetActive(false);
+            }
+        }
+
+        if (preview_found)
+            return;
+
+        // An instantiated object's name ends in "(Clone)", so it will not match the asset name on
+        // later calls.
+        GameObject go = Instantiate(selectedHelmetItem.Helmet);
+        go.transform.parent = _previewContainer;
+        go.transform.localPosition = Vector3.zero;
+        go.transform.localRotation = Quaternion.identity;
+        go.transform.localScale = Vector3.one;
+    }
+
+    /// <summary>
+    /// Equips the last previewed helmet; does nothing before any valid preview.
+    /// </summary>
+    public void EquipPreviewHelmet()
+    {
+        if (string.IsNullOrEmpty(_previewHelemtId))
+            return;
+
+        HelmetVisuals.HelmetId = _previewHelemtId;
+    }
+}

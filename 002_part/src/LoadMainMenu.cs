@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+using VelraVel.Common.Runtime.Utils;
+
+/// <summary>
+/// Button that returns to the main menu; the click listener is never removed.
+/// </summary>
+[RequireComponent(typeof(Button))]
+public class LoadMainMenu : MonoBehaviour
+{
+    [SerializeField]
+    private Button _button;
+
+    private LevelManager _levelManager = null;
+
+    private void OnEnable()
+    {
+        InitializeSerializedFields();
+
+        _levelManager = SingletonMonoBehaviour<LevelManager>.Instance;
+
+        if(_button != null)
+        {
+            _button.onClick.AddListener(OnButtonCliked);
+        }
+    }
+    private void InitializeSerializedFields()
+    {
+        if(_button == null)
+        {
+            _button = GetComponent<Button>();
+        }
+    }
+
+    private void OnButtonCliked()
+    {
+        _levelManager.LoadMainMenu();
+    }
+}
