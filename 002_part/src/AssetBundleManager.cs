@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using VelraVel.Common.Runtime.Managers;
 using VelraVel.Common.Runtime.Utils;
 using UnityEngine;
 using UnityEngine.Networking;

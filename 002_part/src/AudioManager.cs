@@ -1,6 +1,5 @@
 using System;
 using VelraVel.Common.Runtime.Utils;
-using VelraVel.Common.Runtime.Managers;
 using UnityEngine;
 
 /// <summary>

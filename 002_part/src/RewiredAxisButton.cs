@@ -1,7 +1,6 @@
 using System;
 using VelraVel.Common.Runtime.Utils;
 using Rewired;
-using Rewired.Integration.UnityUI;
 using UnityEngine;
 using UnityEngine.EventSystems;
 

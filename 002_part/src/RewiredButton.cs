@@ -1,5 +1,4 @@
 using VelraVel.Common.Runtime.Utils;
-using Rewired.Integration.UnityUI;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;

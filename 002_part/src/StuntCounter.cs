@@ -1,6 +1,7 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
+using VelraVel.Common.Runtime.Utils;
 
 /// <summary>
 /// Counts flips from the bike body's z rotation, records them in a LevelStuntCount and saves them

@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using Rewired;
 using UnityEngine;
+using VelraVel.Common.Runtime.Utils;
 
 /// <summary>
 /// Controls the tutorial panels at level start.
@@ -65,25 +66,25 @@ public class TutorialController : MonoBehaviour {
             case WaitInput.WaitForForwardTilt:
                 this.ActivateLeanForward();
                 waitFunction = new WaitForWithCallback(
-                    () => this._playerInput.GetAxis("Tilt") <= 0f || Time.realtimeSinceStartup - startTime < 2f,
+                    () => this._playerInput.GetAxis((int)DefaultActionId.Horizontal) <= 0f || Time.realtimeSinceStartup - startTime < 2f,
                     this.DeactivateLeanForward);
                 break;
             case WaitInput.WaitForBackwardTilt:
                 this.ActivateLeanBackward();
                 waitFunction = new WaitForWithCallback(
-                    () => this._playerInput.GetAxis("Tilt") >= 0f || Time.realtimeSinceStartup - startTime < 2f,
+                    () => this._playerInput.GetAxis((int)DefaultActionId.Horizontal) >= 0f || Time.realtimeSinceStartup - startTime < 2f,
                     this.DeactivateLeanBackward);
                 break;
             case WaitInput.WaitForThrottle:
                 this._throttleButtonPulse.DoEffect();
                 waitFunction = new WaitForWithCallback(
-                    () => this._playerInput.GetAxis("Throttle") <= 0f || Time.realtimeSinceStartup - startTime < 2f,
+                    () => this._playerInput.GetAxis((int)DefaultActionId.Vertical) <= 0f || Time.realtimeSinceStartup - startTime < 2f,
                     this._throttleButtonPulse.DoResetToOriginalScale);
                 break;
             case WaitInput.WaitForBrake:
                 this._brakeButtonPulse.DoEffect();
                 waitFunction = new WaitForWithCallback(
-                    () => this._playerInput.GetAxis("Throttle") >= 0f || Time.realtimeSinceStartup - startTime < 2f,
+                    () => this._playerInput.GetAxis((int)DefaultActionId.Vertical) >= 0f || Time.realtimeSinceStartup - startTime < 2f,
                     this._brakeButtonPulse.DoResetToOriginalScale);
                 break;
             default:

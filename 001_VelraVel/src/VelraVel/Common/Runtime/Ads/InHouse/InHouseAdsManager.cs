@@ -13,7 +13,7 @@ using UnityEngine.Events;
 namespace VelraVel.Common.Runtime.Ads.InHouse
 {
 	[Singleton(new[] {SingletonAttribute.Type.ExistsInScene, SingletonAttribute.Type.LoadedFromResources}, false, HideFlags.None, false, false, "In House Ad Manager", false)]
-	public class InHouseAdsManager : FISingletonMonoBehaviour<InHouseAdsManager>
+	public class InHouseAdsManager : SingletonMonoBehaviour<InHouseAdsManager>
 	{
 		private const string BaseUrl = "http://promotion.studio.example/";
 		

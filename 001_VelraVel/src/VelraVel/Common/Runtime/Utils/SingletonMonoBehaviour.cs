@@ -10,11 +10,11 @@ namespace VelraVel.Common.Runtime.Utils
     /// Generic self-referencing base: each T gets its own static _instance, IsDisposed and
     /// IsInitialised, so two singleton types never share state.
     /// </summary>
-    public abstract class FISingletonMonoBehaviour<T> : MonoBehaviour where T : FISingletonMonoBehaviour<T>
+    public abstract class SingletonMonoBehaviour<T> : MonoBehaviour where T : SingletonMonoBehaviour<T>
     {
         private static T _instance;
 
-        protected FISingletonMonoBehaviour()
+        protected SingletonMonoBehaviour()
         {
             
         }

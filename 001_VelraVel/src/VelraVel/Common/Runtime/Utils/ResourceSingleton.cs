@@ -10,7 +10,7 @@ namespace VelraVel.Common.Runtime.Utils
     /// <summary>
     /// Each T has its own static instance, because generic statics are stored per closed type.
     /// </summary>
-    public abstract class FIResourceSingleton<T> : ScriptableObject where T : ScriptableObject
+    public abstract class ResourceSingleton<T> : ScriptableObject where T : ScriptableObject
     {
         public const string DefaultResourcePath = "Assets/Resources";
 
