@@ -54,6 +54,12 @@ namespace Firebase.RemoteConfig
         static readonly Dictionary<string, string> _defaults = new Dictionary<string, string>();
         static Dictionary<string, string> _fetched, _active = new Dictionary<string, string>();
 
+        // A boot starts from nothing fetched; the game registers its defaults and fetches again.
+        static FirebaseRemoteConfig()
+        {
+            UnityEngine.Engine.Booting += () => { _defaults.Clear(); _fetched = null; _active = new Dictionary<string, string>(); };
+        }
+
         public static void SetDefaults(IDictionary<string, object> defaults)
         {
             _defaults.Clear();

@@ -262,9 +262,12 @@ namespace UnityEngine
             if (v is JObject jo && !ft.IsPrimitive && ft != typeof(string))
             {
                 var t = jo["$type"] != null ? FindType((string)jo["$type"]) ?? ft : ft;
-                if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null || t.IsValueType)
+                bool plain = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+                // Like the engine, a [Serializable] class without a parameterless constructor is
+                // made without running one and then filled.
+                if (plain || t.IsValueType || t.IsSerializable && !t.IsAbstract)
                 {
-                    var o = Activator.CreateInstance(t, true);
+                    var o = plain || t.IsValueType ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                     Fill(o, jo, ctx);
                     if (!t.IsValueType) { Ensure(o); AfterLoad(o); }
                     return o;
