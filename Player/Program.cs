@@ -21,7 +21,21 @@ public static class Program
         for (int i = 0; i < args.Length; i++)
         {
             if (args[i] == "--resources" && i + 1 < args.Length)
+            {
                 resources = args[++i];
+            }
+            else if (args[i] == "--serve" && i + 1 < args.Length)
+            {
+                // The in-house ad and level server stand-in on this machine; the game's hosts are
+                // reached through it as a proxy.
+                InHouseAdServer server = InHouseAdServer.Start(args[++i]);
+                Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
+                Console.WriteLine("Serving " + args[i] + " at " + server.ProxyUrl);
+            }
+            else if (args[i] == "--remote-config" && i + 1 < args.Length)
+            {
+                Firebase.RemoteConfig.FirebaseRemoteConfig.RemoteConfigFile = args[++i];
+            }
             else
                 prefsFile = args[i];
         }
