@@ -8,11 +8,14 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using Object = UnityEngine.Object;
 
 public static class Program
 {
     /// <summary>Bodies that touch another object: OnCollisionStay is sent to them every frame.</summary>
     private static readonly List<(GameObject target, GameObject other)> Contacts = new List<(GameObject, GameObject)>();
+
+    private static bool _rewardsWatched;
 
     public static int Main(string[] args)
     {
@@ -58,6 +61,13 @@ public static class Program
         Engine.Boot(resourcesRoot, prefsFile, RuntimePlatform.Android);
         Contacts.Clear();
         SceneManager.activeSceneChanged += (previous, next) => Console.WriteLine("Scene: " + next.name);
+        if (!_rewardsWatched)
+        {
+            _rewardsWatched = true;
+            AdvertManager.Instance.OnRewardedInterstitialCompleted += (sender, rewarded) =>
+                Console.WriteLine("Rewarded ad completed for " + ((sender as Object)?.name ?? sender?.ToString() ?? "nobody"));
+        }
+
         Scenes.Register();
         SceneManager.LoadScene(0);
         Engine.Frame();
@@ -255,6 +265,11 @@ public static class Program
         var body = go.GetComponent<Rigidbody>();
         if (body != null)
             Console.WriteLine("  velocity " + body.velocity + " angular velocity " + body.angularVelocity);
+        var rawImage = go.GetComponent<UnityEngine.UI.RawImage>();
+        if (rawImage != null && rawImage.texture != null)
+            Console.WriteLine("  texture " + rawImage.texture.name + " " + rawImage.texture.width + "x" + rawImage.texture.height);
+        if (t.childCount > 0)
+            Console.WriteLine("  children " + string.Join(", ", Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name)));
         var animator = go.GetComponent<Animator>();
         if (animator != null)
             Console.WriteLine("  animator " + Status.Describe(animator));
