@@ -28,7 +28,7 @@ public class StoreItemPrompt : MonoBehaviour
 			return;
 		}
 
-		PopupManager.GetPopupInstance(this, _popupResourcesPath, _product.Name, _product.Description, OnPopupAcceptSelected).Show();
+		PopupManager.GetPopupInstance(this, _popupResourcesPath, _product.Name, _product.Description, OnPopupAcceptSelected, OnPopupRejectSelected).Show();
 	}
 
 	private void OnPopupRejectSelected()

@@ -31,7 +31,7 @@ public class UnlockLevelCollectionPrompt : MonoBehaviour
 			}
 
 			_selectedProduct = product;
-			PopupManager.GetPopupInstance(this, _popupResourcesPath, _selectedProduct.Name, _selectedProduct.Description, OnPopupAcceptSelected).Show();
+			PopupManager.GetPopupInstance(this, _popupResourcesPath, _selectedProduct.Name, _selectedProduct.Description, OnPopupAcceptSelected, OnPopupRejectSelected).Show();
 			return;
 		}
 	}
