@@ -274,7 +274,7 @@ public static class Program
         if (animator != null)
             Console.WriteLine("  animator " + Status.Describe(animator));
         var renderer = go.GetComponent<Renderer>();
-        if (renderer != null && renderer.material != null)
-            Console.WriteLine("  material " + Status.Describe(renderer.material));
+        if (renderer != null && renderer.sharedMaterial != null)
+            Console.WriteLine("  material " + Status.Describe(renderer.sharedMaterial));
     }
 }
