@@ -33,7 +33,7 @@ public class BestTimeVisuals : LevelInformation
 
 		//convert float seconds to timespan
 		var timeSpan = new TimeSpan((long)Math.Round((bestTime * 100), MidpointRounding.AwayFromZero) * 10L * 1000L * 10L);
-		_textField.text = string.Format("{0:00}:{1:00}.{2}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds / 10);
+		_textField.text = string.Format("{0:00}:{1:00}.{2:00}", timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds / 10);
 
 		if (_achievementAnimator == null || string.IsNullOrEmpty(_achievementPercentageStringParam))
 		{

@@ -52,8 +52,9 @@ public class LivesManager : SingletonMonoBehaviour<LivesManager>
 		// single event.
 		if (amount > 1)
 		{
-			var maxValue = _totalLives + amount;
-			while (_totalLives < maxValue)
+			// Counted in steps, not up to a fixed total, so a life that a listener takes on the way
+			// (a pending level starting) stays taken.
+			for (var step = 0; step < amount; step++)
 			{
 				var previousAmount = _totalLives++;
 
