@@ -196,7 +196,8 @@ public static class Program
 
     private static GameObject Named(string name)
     {
-        GameObject target = Engine.Find(name);
+        // A shown object of that name goes before a hidden one (pooled popups share names).
+        GameObject target = Engine.SceneObjects.FirstOrDefault(go => go.name == name && go.activeInHierarchy && Visible(go)) ?? Engine.Find(name);
         if (target == null)
             Console.WriteLine("No object named " + name);
         return target;
