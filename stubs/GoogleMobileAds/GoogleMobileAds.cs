@@ -15,26 +15,14 @@ namespace GoogleMobileAds.Api
 
         // Ad objects live as long as the process (the game keeps them in statics), so pending
         // answers survive a boot and arrive on the new boot's frames.
-        static readonly List<Action> _pending = new List<Action>();
+        static readonly NextFrame _next = new NextFrame(true);
 
         static AdsStandIn()
         {
-            Engine.Booting += () => { FailLoads = false; Engine.InputUpdate -= Run; Engine.InputUpdate += Run; };
-            Engine.InputUpdate += Run;
+            Engine.Booting += () => FailLoads = false;
         }
 
-        internal static void Later(Action action) => _pending.Add(action);
-
-        static void Run()
-        {
-            var now = _pending.ToArray();
-            _pending.Clear();
-            foreach (var action in now)
-            {
-                try { action(); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
-        }
+        internal static void Later(Action action) => _next.Later(action);
 
         internal static void Print(string text) => Debug.Log("Ads: " + text);
     }

@@ -19,32 +19,14 @@ namespace UnityEngine.Purchasing
         public static bool PayNextPurchase;
 
         // Store answers go to per-boot listeners, so a boot drops the ones still pending.
-        static readonly List<Action> _pending = new List<Action>();
+        static readonly NextFrame _next = new NextFrame(false);
 
         static StoreStandIn()
         {
-            Engine.Booting += () =>
-            {
-                PayNextPurchase = false;
-                _pending.Clear();
-                Engine.InputUpdate -= Run;
-                Engine.InputUpdate += Run;
-            };
-            Engine.InputUpdate += Run;
+            Engine.Booting += () => PayNextPurchase = false;
         }
 
-        internal static void Later(Action action) => _pending.Add(action);
-
-        static void Run()
-        {
-            var now = _pending.ToArray();
-            _pending.Clear();
-            foreach (var action in now)
-            {
-                try { action(); }
-                catch (Exception e) { Debug.LogException(e); }
-            }
-        }
+        internal static void Later(Action action) => _next.Later(action);
 
         internal static void Print(string text) => Debug.Log("Store: " + text);
     }
