@@ -271,6 +271,11 @@ public static class Program
             Console.WriteLine("  texture " + rawImage.texture.name + " " + rawImage.texture.width + "x" + rawImage.texture.height);
         if (t.childCount > 0)
             Console.WriteLine("  children " + string.Join(", ", Enumerable.Range(0, t.childCount).Select(i => t.GetChild(i).name)));
+        var particles = go.GetComponent<ParticleSystem>();
+        if (particles != null)
+            Console.WriteLine("  emission " + (particles.emission.enabled ? "on" : "off") + " rate " + particles.emission.rate.constant.ToString("0.##", CultureInfo.InvariantCulture));
+        foreach (var value in AkSoundEngine.RtpcValues.Where(pair => pair.Key.EndsWith(" on " + go.name)))
+            Console.WriteLine("  sound " + value.Key + " = " + value.Value.ToString("0", CultureInfo.InvariantCulture));
         var animator = go.GetComponent<Animator>();
         if (animator != null)
             Console.WriteLine("  animator " + Status.Describe(animator));

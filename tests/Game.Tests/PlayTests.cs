@@ -72,11 +72,11 @@ public class PlayTests
     [Fact]
     public void ThrottleStartsTimerEngineAndWheelLeanTurnsTheBodyJumpNeedsAGroundedRearWheel()
     {
-        string output = Harness.Play(Start + "press Throttle\nwait 0.5\nrelease Throttle\ninspect Rear Wheel\nshow\nwait 0.5\n" +
+        string output = Harness.Play(Start + "press Throttle\nwait 0.5\nrelease Throttle\ninspect Rear Wheel\ninspect Engine Sound\nshow\nwait 0.5\n" +
                                      "press Lean Back\nwait 0.3\nrelease Lean Back\nwait 0.5\ninspect Bike Body\n" +
                                      "press Lean Forward\nwait 0.6\nrelease Lean Forward\nwait 0.5\ninspect Bike Body\n" +
                                      "press Jump\nwait 0.1\nrelease Jump\ninspect Bike Body\n" +
-                                     "collide Rear Wheel | Ground\npress Jump\nwait 0.1\nrelease Jump\ninspect Bike Body");
+                                     "collide Rear Wheel | Ground\npress Jump\nwait 0.1\nrelease Jump\ninspect Bike Body\npush Bike Body 10 0\nwait 0.1\ninspect Sparks");
 
         Assert.Contains("Wwise PostEvent Engine_Running on Engine Sound", All(output, "wait 0.5")[0]);
         Assert.True(Vec(After(output, "inspect Rear Wheel"), "angular velocity")[2] < 0f);
@@ -86,6 +86,9 @@ public class PlayTests
         Assert.True(back > 0f && Vec(body[1], "angular velocity")[2] < back);
         Assert.Equal(0f, Vec(body[2], "velocity")[1]);
         Assert.True(Vec(body[3], "velocity")[1] > 0f);
+        // RPM follows the acceleration time from the 1000 idle; sparks follow the speed (rate 2 per unit).
+        Assert.True(float.Parse(Regex.Match(After(output, "inspect Engine Sound"), @"RPM on Engine Sound = (\d+)").Groups[1].Value) > 1000f);
+        Assert.Contains("emission on rate 20", After(output, "inspect Sparks"));
     }
 
     [Fact]
