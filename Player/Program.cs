@@ -259,7 +259,10 @@ public static class Program
                           " rotation " + t.eulerAngles + " scale " + t.localScale);
         var graphic = go.GetComponent<UnityEngine.UI.Graphic>();
         if (graphic != null)
-            Console.WriteLine("  colour " + graphic.color);
+            Console.WriteLine("  colour " + graphic.color + " texture offset " + graphic.materialForRendering.mainTextureOffset);
+        if (t is RectTransform rect)
+            Console.WriteLine("  anchors " + rect.anchorMin + " " + rect.anchorMax + " size " + rect.rect.width.ToString("0.##", CultureInfo.InvariantCulture) +
+                              "x" + rect.rect.height.ToString("0.##", CultureInfo.InvariantCulture));
         var image = go.GetComponent<UnityEngine.UI.Image>();
         if (image != null)
             Console.WriteLine("  fill " + image.fillAmount.ToString(CultureInfo.InvariantCulture));
