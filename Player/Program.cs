@@ -130,7 +130,8 @@ public static class Program
                 Engine.PointerUp(target);
             else if (command == "inspect")
                 Inspect(target);
-            Engine.Frame();
+            if (command != "inspect")
+                Step();
             return;
         }
 
@@ -144,13 +145,16 @@ public static class Program
             {
                 Engine.Drag(target, Number(words[words.Length - 1]));
             }
-            else
+            else if (target.GetComponent<Rigidbody>() is Rigidbody body)
             {
-                var body = target.GetComponent<Rigidbody>();
                 body.velocity = new Vector3(Number(words[words.Length - 2]), Number(words[words.Length - 1]), 0f);
             }
+            else
+            {
+                Console.WriteLine("No body on " + target.name);
+            }
 
-            Engine.Frame();
+            Step();
             return;
         }
 
@@ -182,7 +186,7 @@ public static class Program
                 Engine.Separate(target, other);
             }
 
-            Engine.Frame();
+            Step();
             return;
         }
 
@@ -204,21 +208,29 @@ public static class Program
     }
 
     /// <summary>
-    /// Runs frames for the given simulated time, sending the stay message of every held contact.
+    /// Runs frames for the given simulated time.
     /// </summary>
     public static void Wait(float seconds)
     {
         int frames = Math.Max(1, (int)Math.Round(seconds / Engine.FrameTime));
         for (int i = 0; i < frames; i++)
         {
-            Contacts.RemoveAll(contact => contact.target == null || contact.other == null);
-            foreach (var contact in Contacts.ToArray())
-            {
-                Engine.Collide(contact.target, contact.other);
-            }
-
-            Engine.Frame();
+            Step();
         }
+    }
+
+    /// <summary>
+    /// One frame, sending the stay message of every held contact first.
+    /// </summary>
+    private static void Step()
+    {
+        Contacts.RemoveAll(contact => contact.target == null || contact.other == null);
+        foreach (var contact in Contacts.ToArray())
+        {
+            Engine.Collide(contact.target, contact.other);
+        }
+
+        Engine.Frame();
     }
 
     private static void Show()

@@ -14,7 +14,7 @@ public abstract class ObscuredPersistentData<T> where T : new()
     /// </summary>
     protected bool _initialized;
 
-    public T Data { get; set; }
+    public T Data { get; protected set; }
 
     protected ObscuredPersistentData(string id)
     {

@@ -19,12 +19,16 @@ public class ScreenController : MonoBehaviour
 
     private readonly Stack<ScreenIndex> _history = new Stack<ScreenIndex>();
 
+    protected virtual void Awake()
+    {
+        _playerInput = GameInputManager.Instance.MainPlayer;
+    }
+
     /// <summary>
     /// Starts on the in-game screen with every other screen hidden.
     /// </summary>
     protected virtual void Start()
     {
-        _playerInput = GameInputManager.Instance.MainPlayer;
         _history.Clear();
         _currentScreenIndex = ScreenIndex.InGame;
 

@@ -28,23 +28,10 @@ public sealed class InHouseAdServer : IDisposable
     InHouseAdServer(string folder)
     {
         _folder = Path.GetFullPath(folder);
-        // The first server's port when it is free again: HttpClient reads http_proxy once per process.
-        try { _listener = Listen(_firstPort); }
-        catch (SocketException) { _listener = Listen(0); }
+        _listener = new TcpListener(IPAddress.Loopback, 0);
+        _listener.Start();
         Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-        if (_firstPort == 0) _firstPort = Port;
         Task.Run(AcceptLoop);
-    }
-
-    static int _firstPort;
-
-    static TcpListener Listen(int port)
-    {
-        var listener = new TcpListener(IPAddress.Loopback, port);
-        if (OperatingSystem.IsLinux()) // SO_REUSEADDR alone: rebind over closed connections, never beside a live server
-            listener.Server.SetRawSocketOption(1, 2, BitConverter.GetBytes(1));
-        listener.Start();
-        return listener;
     }
 
     public void Dispose() => _listener.Stop();

@@ -43,9 +43,10 @@ public class PlayTests
         Assert.Contains("Interstitial ad not ready yet.", All(output, "tap Play")[0]);
         Assert.Contains("Loading Text (active)", After(output, "inspect Loading Text"));
         Assert.Contains("Scene: Desert 1", Before(output, "tap Skip"));
-        // The level scene hides the ad of the next load, a level's or the menu's.
+        // The tutorial level hides the next load's ad; leaving the next level shows one, and the
+        // cooldown holds the following load's.
         Assert.Contains("Scene: Desert 2", Before(output, "press Escape"));
-        Assert.Contains("Ads: interstitial shown", All(output, "tap Play")[2]);
+        Assert.Contains("Ads: interstitial shown", After(output, "tap Pause Menu"));
         Assert.Single(Regex.Matches(output, "interstitial shown"));
         Assert.Contains("Scene: Desert 2", After(output, "wait 2"));
         Assert.Equal(2, (int)Harness.Saved(prefs)["lives-total"]);

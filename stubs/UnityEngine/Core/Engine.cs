@@ -62,7 +62,7 @@ namespace UnityEngine
                 Time._fixedTime += fdt;
                 _fixedSteps++;
                 Time._inFixed = true;
-                try { SendAll("FixedUpdate"); RunCoroutines(1); }
+                try { SendAll("FixedUpdate"); StepBodies(fdt); RunCoroutines(1); }
                 finally { Time._inFixed = false; }
             }
             StartPending();
@@ -75,6 +75,14 @@ namespace UnityEngine
             _phase = 0;
             var due = _destroy.Where(d => d.at <= Time._time + 1e-9).ToList();
             foreach (var d in due) { _destroy.Remove(d); DestroyNow(d.obj); }
+        }
+
+        /// <summary>Physics integration of every active body, after the FixedUpdate messages.</summary>
+        static void StepBodies(float dt)
+        {
+            foreach (var go in Objects.ToArray())
+                if (!go.Dead && go.activeInHierarchy)
+                    foreach (var body in go.GetComponents<Rigidbody>()) body.Step(dt);
         }
 
         /// <summary>Runs frames until the simulated (unscaled) clock moved `seconds`.</summary>

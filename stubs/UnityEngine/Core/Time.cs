@@ -10,7 +10,7 @@ namespace UnityEngine
         internal static double _time, _unscaled, _fixedTime;
         internal static float _dt, _udt;
         internal static bool _inFixed;
-        public static float deltaTime => _inFixed ? fixedDeltaTime * timeScale : _dt;
+        public static float deltaTime => _inFixed ? fixedDeltaTime : _dt;
         public static float unscaledDeltaTime => _inFixed ? fixedDeltaTime : _udt;
         public static float time => _inFixed ? (float)_fixedTime : (float)_time;
         public static float fixedTime => (float)_fixedTime;

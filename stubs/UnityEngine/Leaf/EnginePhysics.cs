@@ -5,10 +5,10 @@ namespace UnityEngine
 {
     public static partial class Engine
     {
-        /// <summary>OnTriggerEnter(other's collider) to the target's components.</summary>
+        /// <summary>OnTriggerEnter(other's collider) to the target's components; nothing when the other has no enabled collider.</summary>
         public static void Trigger(GameObject target, GameObject other)
         {
-            if (Reachable(target)) SendMessage(target, "OnTriggerEnter", ColliderOf(other));
+            if (Reachable(target) && ColliderOf(other) is Collider collider) SendMessage(target, "OnTriggerEnter", collider);
         }
 
         /// <summary>OnCollisionEnter (first contact of this pair) then OnCollisionStay to the target's components.</summary>

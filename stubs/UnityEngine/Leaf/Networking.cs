@@ -2,6 +2,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
@@ -14,7 +15,6 @@ namespace UnityEngine.Networking
     /// so runs are repeatable. `error` is set for network failures and HTTP status 400 and up.</summary>
     public class UnityWebRequest : IDisposable
     {
-        static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(20) };
         Task<(long, byte[], string)> _task;
         Operation _op;
 
@@ -39,6 +39,8 @@ namespace UnityEngine.Networking
         }
         public void Dispose() { }
 
+        static bool Loopback(string host) => host == "localhost" || IPAddress.TryParse(host.Trim('[', ']'), out var ip) && IPAddress.IsLoopback(ip);
+
         static async Task<(long, byte[], string)> Fetch(string url)
         {
             try
@@ -46,7 +48,14 @@ namespace UnityEngine.Networking
                 var uri = new Uri(url);
                 if (uri.IsFile)
                     return File.Exists(uri.LocalPath) ? (200, File.ReadAllBytes(uri.LocalPath), null) : (404, null, "Cannot open file " + uri.LocalPath);
-                using var resp = await Http.GetAsync(uri).ConfigureAwait(false);
+                // http_proxy is read at each request, so a server started later still receives it.
+                // Nothing but this machine is reached: through a proxy on it, or to a loopback host.
+                string proxy = Environment.GetEnvironmentVariable("http_proxy");
+                if (!(Uri.TryCreate(proxy, UriKind.Absolute, out var proxyUri) && Loopback(proxyUri.Host)) && !Loopback(uri.Host))
+                    return (0, null, "Cannot resolve destination host");
+                using var http = new HttpClient(new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy), Proxy = string.IsNullOrEmpty(proxy) ? null : new WebProxy(proxy) })
+                    { Timeout = TimeSpan.FromSeconds(20) };
+                using var resp = await http.GetAsync(uri).ConfigureAwait(false);
                 var data = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 int code = (int)resp.StatusCode;
                 return (code, data, code >= 400 ? "HTTP/1.1 " + code + " " + resp.ReasonPhrase : null);

@@ -1,4 +1,4 @@
-// Part of the service stand-ins (ads, store): answers that a service gives on the engine's next frame.
+// Part of the Google Mobile Ads and Unity IAP stand-ins: the answers those services give on the engine's next frame.
 using System;
 using System.Collections.Generic;
 

@@ -54,14 +54,14 @@ namespace UnityEngine
             }
         }
 
-        void FixedUpdate()
+        /// <summary>One fixed step, run by the engine after the FixedUpdate messages.</summary>
+        internal void Step(float dt)
         {
-            float dt = Time.fixedDeltaTime;
             Vector3 dv = _dv + _accel * dt, dw = _dw + _angAccel * dt;
             _dv = _accel = _dw = _angAccel = Vector3.zero;
             if (isKinematic) return;
             _v = Freeze(_v + dv, 1);
-            _w = Freeze(_w + dw, 16);
+            _w = Freeze(_w + dw, 8);
             if (_w.magnitude > maxAngularVelocity) _w = _w.normalized * Mathf.Max(0f, maxAngularVelocity);
             var t = transform;
             if (_v != Vector3.zero) t.position += _v * dt;
