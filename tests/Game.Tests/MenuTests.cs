@@ -122,10 +122,14 @@ public class MenuTests
     public void SkinsWrapShowCostAreBoughtTexturedAndRevertWhenALevelLoads()
     {
         string prefs = Prefs("currency-total", 200);
-        string output = Harness.Play("tap Previous Skin\nshow 1\ninspect Buy Skin\ntap Next Skin\nshow 2\ninspect Buy Skin\n" +
+        string output = Harness.Play("push Menu Bike Fork 0 -5\nwait 0.2\npush Menu Bike Fork 0 0\ninspect Menu Bike Fork\n" +
+                                     "tap Previous Skin\nshow 1\ninspect Buy Skin\ntap Next Skin\nshow 2\ninspect Buy Skin\ninspect Menu Bike Fork\n" +
                                      "tap Previous Skin\ntap Previous Skin\ntap Buy Skin\nshow 3\ninspect Menu Bike Body\n" +
                                      "tap Next Skin\ntap Play\nwait 2\nshow 4", prefs);
 
+        // DropBike puts the dropped parts back when a skin is chosen.
+        Assert.DoesNotContain("position (0.80, 0.20, 0.00)", Before(output, "inspect Menu Bike Fork", "tap Previous Skin"));
+        Assert.Contains("position (0.80, 0.20, 0.00)", Harness.After(output, "inspect Menu Bike Fork"));
         Assert.Contains("Skin Cost: $500\n", Harness.After(output, "show 1"));
         Assert.Contains("skin gold (locked)", Harness.After(output, "show 1")); // red wrapped back to the last
         Assert.Contains("Buy Skin (active)", Before(output, "inspect Buy Skin", "show 2"));
