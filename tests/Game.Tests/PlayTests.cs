@@ -199,13 +199,16 @@ public class PlayTests
     public void FinishShowsTimesRewardSavesProgressCollectsOnceReplaysFreeGoesOn()
     {
         string prefs = Harness.Prefs();
-        string output = Harness.Play(Start + Ride + "show\ntap Collect\ntap Collect\ntap Replay\nwait 2\nshow\n" + Ride +
+        string output = Harness.Play(Start + Ride + "show\ninspect Achievement\ntap Collect\ntap Collect\ntap Replay\nwait 2\nshow\n" + Ride +
                                      "tap Next Level\nwait 2\n" + Ride + "tap Game Over Menu\nwait 2", prefs);
 
         string[] shown = All(output, "show"), waits = All(output, "wait 2");
         Assert.Matches(@"Current Time: Time 00:01\.\d\d", shown[0]);
         Assert.Matches(@"Best Time: Best 00:01\.\d\d", shown[0]);
         Assert.Contains("Reward: Earned 50$ / First play bonus 10$", shown[0]);
+        // The game-over sequence runs: its start shows the banner; the achievement animator is set.
+        Assert.Contains("Ads: banner shown", output);
+        Assert.Contains("achievement=1", After(output, "inspect Achievement"));
         Assert.Contains("lives ♥4 ", shown[1]);
         Assert.Contains("Scene: Desert 2", waits[1]);
         Assert.Contains("Scene: Main Menu", waits[2]);
