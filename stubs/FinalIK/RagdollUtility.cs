@@ -1,17 +1,10 @@
-// Stand-in for Final IK (RootMotion.FinalIK): RagdollUtility, recording whether the ragdoll is on.
+// Stand-in for Final IK (RootMotion.FinalIK): RagdollUtility, printing when the ragdoll is enabled.
 using UnityEngine;
 
 namespace RootMotion.FinalIK
 {
     public class RagdollUtility : MonoBehaviour
     {
-        /// <summary>True once EnableRagdoll was called (the character went limp).</summary>
-        public bool IsRagdoll { get; private set; }
-
-        public void EnableRagdoll()
-        {
-            IsRagdoll = true;
-            Debug.Log("Ragdoll enabled on " + name);
-        }
+        public void EnableRagdoll() => Debug.Log("Ragdoll enabled on " + name);
     }
 }

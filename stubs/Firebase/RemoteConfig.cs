@@ -9,19 +9,12 @@ using Newtonsoft.Json.Linq;
 
 namespace Firebase.RemoteConfig
 {
-    public enum ValueSource { StaticValue, DefaultValue, RemoteValue }
-
     public struct ConfigValue
     {
         readonly string _value;
 
-        internal ConfigValue(string value, ValueSource source)
-        {
-            _value = value;
-            Source = source;
-        }
+        internal ConfigValue(string value) { _value = value; }
 
-        public ValueSource Source { get; }
         public string StringValue => _value ?? "";
 
         public bool BooleanValue
@@ -38,7 +31,6 @@ namespace Firebase.RemoteConfig
         }
 
         public double DoubleValue => _value == null ? 0 : double.Parse(_value, NumberStyles.Float, CultureInfo.InvariantCulture);
-        public long LongValue => _value == null ? 0 : (long)Math.Round(DoubleValue);
     }
 
     /// <summary>
@@ -68,15 +60,12 @@ namespace Firebase.RemoteConfig
 
         public static ConfigValue GetValue(string key)
         {
-            if (_active.TryGetValue(key, out var remote)) return new ConfigValue(remote, ValueSource.RemoteValue);
-            if (_defaults.TryGetValue(key, out var value)) return new ConfigValue(value, ValueSource.DefaultValue);
-            return new ConfigValue(null, ValueSource.StaticValue);
+            if (_active.TryGetValue(key, out var remote)) return new ConfigValue(remote);
+            return new ConfigValue(_defaults.TryGetValue(key, out var value) ? value : null);
         }
 
         /// <summary>Reads the remote values now; the task is already complete (faulted when the file is unreadable).</summary>
-        public static Task FetchAsync() => FetchAsync(TimeSpan.Zero);
-
-        public static Task FetchAsync(TimeSpan cacheExpiration)
+        public static Task FetchAsync()
         {
             var path = RemoteConfigFile ?? Environment.GetEnvironmentVariable("REMOTE_CONFIG_FILE");
             var fetched = new Dictionary<string, string>();

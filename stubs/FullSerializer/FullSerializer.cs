@@ -65,7 +65,6 @@ public struct fsResult
     public string FormattedMessages => _messages == null ? "" : string.Join(",\n", _messages);
     public static fsResult operator +(fsResult a, fsResult b)
         => new fsResult { _messages = (a._messages ?? new List<string>()).Concat(b._messages ?? new List<string>()).ToList(), _failed = a._failed || b._failed };
-    public fsResult AssertSuccess() => Failed ? throw new Exception(FormattedMessages) : this;
     public fsResult AssertSuccessWithoutWarnings() => Failed || HasWarnings ? throw new Exception(FormattedMessages) : this;
 }
 
@@ -206,5 +205,4 @@ public static class fsJsonParser
 public static class fsJsonPrinter
 {
     public static string CompressedJson(fsData data) => data.ToToken().ToString(Formatting.None);
-    public static string PrettyJson(fsData data) => data.ToToken().ToString(Formatting.Indented);
 }

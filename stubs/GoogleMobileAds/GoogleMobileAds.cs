@@ -1,6 +1,5 @@
 // Stand-in for Google Mobile Ads (GoogleMobileAds.Api): ads that load and close on later engine frames, printing each event.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -10,8 +9,6 @@ namespace GoogleMobileAds.Api
     {
         /// <summary>Tests: while true, every load answers OnAdFailedToLoad("No fill"). Reset at boot.</summary>
         public static bool FailLoads;
-        /// <summary>Whether the last banner shown/hidden is on screen.</summary>
-        public static bool BannerVisible { get; internal set; }
 
         // Ad objects live as long as the process (the game keeps them in statics), so pending
         // answers survive a boot and arrive on the new boot's frames.
@@ -32,7 +29,6 @@ namespace GoogleMobileAds.Api
     {
         public event EventHandler<EventArgs> OnAdLoaded;
         public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
-        public event EventHandler<EventArgs> OnAdOpening;
         public event EventHandler<EventArgs> OnAdClosed;
 
         protected readonly string Kind;
@@ -82,7 +78,6 @@ namespace GoogleMobileAds.Api
             }
             Loaded = false;
             AdsStandIn.Print(Kind + " shown");
-            OnAdOpening?.Invoke(this, EventArgs.Empty);
             return true;
         }
 
@@ -123,7 +118,6 @@ namespace GoogleMobileAds.Api
         void SetVisible(bool visible)
         {
             if (Destroyed) return;
-            AdsStandIn.BannerVisible = visible;
             if (_visible == visible) return;
             _visible = visible;
             AdsStandIn.Print("banner " + (visible ? "shown" : "hidden"));
@@ -148,18 +142,16 @@ namespace GoogleMobileAds.Api
     {
         public static RewardBasedVideoAd Instance { get; } = new RewardBasedVideoAd();
 
-        public event EventHandler<EventArgs> OnAdStarted;
         public event EventHandler<Reward> OnAdRewarded;
 
         RewardBasedVideoAd() : base("rewarded video") { }
 
         public void LoadAd(AdRequest request, string adUnitId) => Load(request, adUnitId);
 
-        /// <summary>Opens and starts now; on a later frame pays the reward, then closes.</summary>
+        /// <summary>Opens now; on a later frame pays the reward, then closes.</summary>
         public void Show()
         {
             if (!Open()) return;
-            OnAdStarted?.Invoke(this, EventArgs.Empty);
             AdsStandIn.Later(() =>
             {
                 var reward = new Reward { Type = "reward", Amount = 1 };
@@ -172,17 +164,11 @@ namespace GoogleMobileAds.Api
 
     public class AdRequest
     {
-        public List<string> TestDevices { get; } = new List<string>();
-
         public class Builder
         {
             readonly AdRequest _request = new AdRequest();
 
-            public Builder AddTestDevice(string deviceId)
-            {
-                _request.TestDevices.Add(deviceId);
-                return this;
-            }
+            public Builder AddTestDevice(string deviceId) => this;
 
             public AdRequest Build() => _request;
         }
@@ -190,10 +176,7 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
         public static readonly AdSize MediumRectangle = new AdSize(300, 250);
-        public static readonly AdSize Leaderboard = new AdSize(728, 90);
-        public static readonly AdSize SmartBanner = new AdSize(-1, -2); // full width, height by device
 
         public AdSize(int width, int height)
         {

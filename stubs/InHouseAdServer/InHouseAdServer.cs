@@ -19,9 +19,6 @@ public sealed class InHouseAdServer : IDisposable
 
     public int Port { get; }
     public string ProxyUrl => "http://127.0.0.1:" + Port;
-    /// <summary>How many requests were answered (any status).</summary>
-    public int Requests => _requests;
-    int _requests;
 
     public static InHouseAdServer Start(string folder) => new InHouseAdServer(folder);
 
@@ -67,7 +64,6 @@ public sealed class InHouseAdServer : IDisposable
             }
             catch (IOException) { }
             catch (SocketException) { }
-            System.Threading.Interlocked.Increment(ref _requests);
         }
     }
 

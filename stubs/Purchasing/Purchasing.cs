@@ -56,8 +56,6 @@ namespace UnityEngine.Purchasing
             foreach (var store in stores) _idByStore[store] = id;
         }
 
-        internal string For(string store) => _idByStore.TryGetValue(store, out var id) ? id : null;
-
         public IEnumerator<KeyValuePair<string, string>> GetEnumerator() => _idByStore.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
@@ -77,28 +75,17 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type, IDs storeIDs)
         {
-            // The store of this platform decides the store-specific id, as on a device.
-            var store = Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXPlayer
-                ? AppleAppStore.Name : GooglePlay.Name;
-            var storeId = storeIDs?.For(store);
             Products.RemoveAll(p => p.id == id);
-            Products.Add(new ProductDefinition(id, string.IsNullOrEmpty(storeId) ? id : storeId, type));
+            Products.Add(new ProductDefinition(id));
             return this;
         }
     }
 
     public class ProductDefinition
     {
-        public ProductDefinition(string id, string storeSpecificId, ProductType type)
-        {
-            this.id = id;
-            this.storeSpecificId = storeSpecificId;
-            this.type = type;
-        }
+        internal ProductDefinition(string id) { this.id = id; }
 
         public string id { get; }
-        public string storeSpecificId { get; }
-        public ProductType type { get; }
     }
 
     public class Product
@@ -114,7 +101,6 @@ namespace UnityEngine.Purchasing
         readonly List<Product> _all;
         internal ProductCollection(IEnumerable<Product> all) { _all = all.ToList(); }
 
-        public Product[] all => _all.ToArray();
         public Product WithID(string id) => _all.FirstOrDefault(p => p.definition.id == id);
     }
 

@@ -7,7 +7,6 @@ using UnityEngine;
 namespace Rewired
 {
     public enum AxisRange { Full, Positive, Negative }
-    public enum ControllerType { Keyboard, Mouse, Joystick, Custom }
 
     /// <summary>Digital axis and button timing settings (the input manager's input behaviour 0).</summary>
     public class InputBehavior
@@ -19,10 +18,7 @@ namespace Rewired
 
     public abstract class Controller
     {
-        public int id;
-        public string name;
         public string tag;
-        public ControllerType type;
     }
 
     /// <summary>A controller whose element values are written by code; element id N feeds action id N.</summary>
@@ -31,7 +27,6 @@ namespace Rewired
         internal readonly Dictionary<int, float> Axes = new Dictionary<int, float>();
         internal readonly Dictionary<int, bool> Buttons = new Dictionary<int, bool>();
 
-        public CustomController() { type = ControllerType.Custom; }
         public void SetAxisValueById(int elementId, float value) { Axes[elementId] = value; }
         public void SetButtonValueById(int elementId, bool value) { Buttons[elementId] = value; }
     }
@@ -42,7 +37,6 @@ namespace Rewired
 
         readonly Dictionary<int, Act> _acts = new Dictionary<int, Act>();
         public int id;
-        public string name;
         public readonly ControllerHelper controllers = new ControllerHelper();
 
         public class ControllerHelper
@@ -52,7 +46,7 @@ namespace Rewired
                 => All.OfType<T>().FirstOrDefault(c => c.tag == tag);
         }
 
-        internal Player(int id, string name) { this.id = id; this.name = name; }
+        internal Player(int id) { this.id = id; }
 
         Act A(int actionId) => _acts.TryGetValue(actionId, out var a) ? a : new Act();
 
@@ -60,15 +54,7 @@ namespace Rewired
         public bool GetButton(int actionId) => A(actionId).Pos;
         public bool GetNegativeButton(int actionId) => A(actionId).Neg;
         public bool GetButtonDown(int actionId) { var a = A(actionId); return a.Pos && !a.PrevPos; }
-        public bool GetButtonUp(int actionId) { var a = A(actionId); return !a.Pos && a.PrevPos; }
         public bool GetButtonDoublePressDown(int actionId) => A(actionId).DoubleDown;
-
-        public float GetAxis(string action) => GetAxis(ReInput.ActionId(action));
-        public bool GetButton(string action) => GetButton(ReInput.ActionId(action));
-        public bool GetNegativeButton(string action) => GetNegativeButton(ReInput.ActionId(action));
-        public bool GetButtonDown(string action) => GetButtonDown(ReInput.ActionId(action));
-        public bool GetButtonUp(string action) => GetButtonUp(ReInput.ActionId(action));
-        public bool GetButtonDoublePressDown(string action) => GetButtonDoublePressDown(ReInput.ActionId(action));
 
         /// <summary>One input update: combines the controllers' elements into action states.</summary>
         internal void Update(float dt, float now, InputBehavior b)
@@ -118,7 +104,6 @@ namespace Rewired
         public class TimeHelper
         {
             public float unscaledDeltaTime { get; internal set; }
-            public float unscaledTime { get; internal set; }
         }
 
         public static PlayerHelper players { get; private set; }
@@ -127,6 +112,7 @@ namespace Rewired
 
         /// <summary>Raised once per frame before the action states are computed: controllers write their elements here.</summary>
         public static event Action InputSourceUpdateEvent;
+        static float _now;
 
         static ReInput()
         {
@@ -141,8 +127,9 @@ namespace Rewired
             players = new PlayerHelper();
             mapping = new MappingHelper();
             time = new TimeHelper();
-            var p = new Player(0, "Player0");
-            p.controllers.All.Add(new CustomController { id = 0, name = "Touch Controller", tag = "touch-controller" });
+            _now = 0f;
+            var p = new Player(0);
+            p.controllers.All.Add(new CustomController { tag = "touch-controller" });
             players.All.Add(p);
         }
 
@@ -150,22 +137,9 @@ namespace Rewired
         {
             float dt = Time.unscaledDeltaTime;
             time.unscaledDeltaTime = dt;
-            time.unscaledTime += dt;
+            _now += dt;
             InputSourceUpdateEvent?.Invoke();
-            foreach (var p in players.All) p.Update(dt, time.unscaledTime, mapping.Behavior);
-        }
-
-        static readonly Dictionary<string, int> _names = new Dictionary<string, int>();
-
-        /// <summary>An action name is a member of the game's DefaultActionId enum; -1 when unknown.</summary>
-        internal static int ActionId(string action)
-        {
-            if (_names.TryGetValue(action, out int id)) return id;
-            var t = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
-                .FirstOrDefault(x => x.Name == "DefaultActionId" && x.IsEnum);
-            if (t != null && Enum.IsDefined(t, action)) id = Convert.ToInt32(Enum.Parse(t, action));
-            else { Debug.LogWarning("Rewired: no action named " + action); id = -1; }
-            return _names[action] = id;
+            foreach (var p in players.All) p.Update(dt, _now, mapping.Behavior);
         }
     }
 }

@@ -51,7 +51,6 @@ namespace Rotorz.Extras.Collections
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class EditableEntryAttribute : Attribute
     {
-        public Type EditableEntryType { get; }
-        public EditableEntryAttribute(Type editableEntryType) { EditableEntryType = editableEntryType; }
+        public EditableEntryAttribute(Type editableEntryType) { }
     }
 }

@@ -20,7 +20,6 @@ namespace TMPro
     public struct TMP_MeshInfo
     {
         public Mesh mesh;
-        public int vertexCount;
         public Vector3[] vertices;
         public Vector2[] uvs0;
         public Color32[] colors32;
@@ -28,7 +27,6 @@ namespace TMPro
 
     public class TMP_TextInfo
     {
-        public TMP_Text textComponent;
         public int characterCount;
         public TMP_CharacterInfo[] characterInfo = new TMP_CharacterInfo[0];
         public TMP_MeshInfo[] meshInfo = new TMP_MeshInfo[0];
@@ -40,7 +38,6 @@ namespace TMPro
             for (int i = 0; i < r.Length; i++)
                 r[i] = new TMP_MeshInfo
                 {
-                    vertexCount = meshInfo[i].vertexCount,
                     vertices = (Vector3[])meshInfo[i].vertices.Clone(),
                     uvs0 = (Vector2[])meshInfo[i].uvs0.Clone(),
                     colors32 = (Color32[])meshInfo[i].colors32.Clone(),
@@ -61,7 +58,6 @@ namespace TMPro
             get => m_text;
             set { value ??= ""; if (value == m_text) return; m_text = value; ForceMeshUpdate(); }
         }
-        public float fontSize { get => m_fontSize; set { m_fontSize = value; ForceMeshUpdate(); } }
         public TMP_TextInfo textInfo => _info ?? Generate();
         public Mesh mesh => textInfo.meshInfo[0].mesh;
 
@@ -88,17 +84,17 @@ namespace TMPro
         /// <summary>Hands sub-mesh `index` to the renderer: nothing is drawn here, the mesh itself is the record.</summary>
         public virtual void UpdateGeometry(Mesh mesh, int index) { }
 
-        /// <summary>Lays the characters out left to right (0.6 x fontSize wide, fontSize high, new lines 1.2 x fontSize lower), one quad per visible character.</summary>
+        /// <summary>Lays the characters out left to right (0.6 x m_fontSize wide, m_fontSize high, new lines 1.2 x m_fontSize lower), one quad per visible character.</summary>
         TMP_TextInfo Generate()
         {
-            var info = _info ??= new TMP_TextInfo { textComponent = this };
+            var info = _info ??= new TMP_TextInfo();
             string s = m_text ?? "";
             int visible = 0;
             foreach (var ch in s) if (!char.IsWhiteSpace(ch)) visible++;
             var mi = new TMP_MeshInfo
             {
                 mesh = info.meshInfo.Length > 0 && info.meshInfo[0].mesh != null ? info.meshInfo[0].mesh : new Mesh(),
-                vertexCount = visible * 4, vertices = new Vector3[visible * 4], uvs0 = new Vector2[visible * 4], colors32 = new Color32[visible * 4],
+                vertices = new Vector3[visible * 4], uvs0 = new Vector2[visible * 4], colors32 = new Color32[visible * 4],
             };
             info.characterCount = s.Length;
             info.characterInfo = new TMP_CharacterInfo[s.Length];

@@ -14,18 +14,7 @@ namespace UnityEngine.UI
         public bool interactable { get => m_Interactable; set => m_Interactable = value; }
 
         /// <summary>Interactable, and no enclosing CanvasGroup (up to one that ignores its parents) turns interaction off.</summary>
-        public virtual bool IsInteractable()
-        {
-            if (!m_Interactable) return false;
-            for (var t = transform; t != null; t = t.parent)
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled) continue;
-                    if (!g.interactable) return false;
-                    if (g.ignoreParentGroups) return true;
-                }
-            return true;
-        }
+        public virtual bool IsInteractable() => m_Interactable && CanvasGroup.Allows(transform, g => g.interactable);
     }
 
     public class Button : Selectable, IPointerClickHandler
@@ -94,7 +83,6 @@ namespace UnityEngine.UI
         internal void Register(Toggle t) { if (!_toggles.Contains(t)) _toggles.Add(t); }
         internal void Unregister(Toggle t) => _toggles.Remove(t);
         internal bool AnyOtherOn(Toggle t) => _toggles.Exists(o => o != t && o != null && o.isOn);
-        public bool AnyTogglesOn() => _toggles.Exists(o => o != null && o.isOn);
         public void NotifyToggleOn(Toggle on)
         {
             foreach (var t in _toggles.ToArray())
@@ -109,7 +97,6 @@ namespace UnityEngine.UI
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content, viewport;
         public bool horizontal = true, vertical = true, inertia = true;
-        public Vector2 velocity;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
 
         RectTransform View => viewport != null ? viewport : transform as RectTransform;
@@ -159,7 +146,5 @@ namespace UnityEngine.UI
             var d = new Vector2(horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0);
             if (d != Vector2.zero) Move(d);
         }
-
-        public void StopMovement() => velocity = Vector2.zero;
     }
 }

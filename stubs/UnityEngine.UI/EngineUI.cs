@@ -15,7 +15,7 @@ namespace UnityEngine
         {
             var hs = Handlers<IPointerClickHandler>(go);
             if (hs.Count == 0 || hs.All(h => h is Selectable s && !s.IsInteractable())) return false;
-            var e = PointerAt(go, Vector2.zero);
+            var e = new PointerEventData();
             foreach (var h in hs) Safely(() => h.OnPointerClick(e));
             return true;
         }
@@ -23,13 +23,12 @@ namespace UnityEngine
         public static bool PointerDown(GameObject go) => Send<IPointerDownHandler>(go, (h, e) => h.OnPointerDown(e), Vector2.zero);
         public static bool PointerUp(GameObject go) => Send<IPointerUpHandler>(go, (h, e) => h.OnPointerUp(e), Vector2.zero);
 
-        /// <summary>A drag by (dx, 0): begin, drag (a ScrollRect there moves its content), end, sent to the nearest object handling drags.</summary>
+        /// <summary>A drag by (dx, 0): drag (a ScrollRect there moves its content), then end, sent to the nearest object handling drags.</summary>
         public static bool Drag(GameObject go, float dx)
         {
-            var target = Nearest(go, c => c is IBeginDragHandler || c is IDragHandler || c is IEndDragHandler);
+            var target = Nearest(go, c => c is IDragHandler || c is IEndDragHandler);
             if (target == null) return false;
             var d = new Vector2(dx, 0);
-            Send<IBeginDragHandler>(target, (h, e) => h.OnBeginDrag(e), d, false);
             Send<IDragHandler>(target, (h, e) => h.OnDrag(e), d, false);
             Send<IEndDragHandler>(target, (h, e) => h.OnEndDrag(e), d, false);
             return true;
@@ -38,15 +37,9 @@ namespace UnityEngine
         static bool Send<T>(GameObject go, Action<T, PointerEventData> call, Vector2 delta, bool bubble = true) where T : class
         {
             var hs = Handlers<T>(go, bubble);
-            var e = PointerAt(go, delta);
+            var e = new PointerEventData { delta = delta };
             foreach (var h in hs) Safely(() => call(h, e));
             return hs.Count > 0;
-        }
-
-        static PointerEventData PointerAt(GameObject go, Vector2 delta)
-        {
-            var p = go.transform.position;
-            return new PointerEventData { position = new Vector2(p.x, p.y), delta = delta };
         }
 
         static void Safely(Action a)
@@ -72,17 +65,6 @@ namespace UnityEngine
         static bool Live(Component c) => c != null && (!(c is Behaviour b) || b.isActiveAndEnabled);
 
         /// <summary>Active, and no enclosing enabled CanvasGroup (up to one that ignores its parents) stops raycasts.</summary>
-        static bool Hittable(GameObject go)
-        {
-            if (go == null || !go.activeInHierarchy) return false;
-            for (var t = go.transform; t != null; t = t.parent)
-                foreach (var g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled) continue;
-                    if (!g.blocksRaycasts) return false;
-                    if (g.ignoreParentGroups) return true;
-                }
-            return true;
-        }
+        static bool Hittable(GameObject go) => go != null && go.activeInHierarchy && CanvasGroup.Allows(go.transform, g => g.blocksRaycasts);
     }
 }

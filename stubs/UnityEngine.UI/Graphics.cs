@@ -11,7 +11,6 @@ namespace UnityEngine.UI
         [SerializeField] protected Material m_Material;
         [NonSerialized] Material _forRendering;
         static Material _default;
-        public bool raycastTarget = true;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
 

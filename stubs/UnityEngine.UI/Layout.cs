@@ -9,10 +9,7 @@ namespace UnityEngine
     public class RectOffset
     {
         public int left, right, top, bottom;
-        public RectOffset() { }
-        public RectOffset(int left, int right, int top, int bottom) { this.left = left; this.right = right; this.top = top; this.bottom = bottom; }
         public int horizontal => left + right;
-        public int vertical => top + bottom;
     }
 }
 
@@ -27,7 +24,7 @@ namespace UnityEngine.UI
     public abstract class LayoutGroup : UIBehaviour, ILayoutGroup
     {
         [SerializeField] protected RectOffset m_Padding = new RectOffset();
-        public RectOffset padding { get => m_Padding; set { m_Padding = value; SetDirty(); } }
+        public RectOffset padding => m_Padding;
         protected RectTransform rectTransform => transform as RectTransform;
 
         protected List<RectTransform> rectChildren
@@ -55,14 +52,9 @@ namespace UnityEngine.UI
     /// <summary>Cells of cellSize from the upper-left corner, row by row, after the padding.</summary>
     public class GridLayoutGroup : LayoutGroup
     {
-        public enum Constraint { Flexible, FixedColumnCount, FixedRowCount }
         [SerializeField] Vector2 m_CellSize = new Vector2(100, 100), m_Spacing;
-        [SerializeField] Constraint m_Constraint;
-        [SerializeField] int m_ConstraintCount = 2;
-        public Vector2 cellSize { get => m_CellSize; set { m_CellSize = value; SetDirty(); } }
-        public Vector2 spacing { get => m_Spacing; set { m_Spacing = value; SetDirty(); } }
-        public Constraint constraint { get => m_Constraint; set { m_Constraint = value; SetDirty(); } }
-        public int constraintCount { get => m_ConstraintCount; set { m_ConstraintCount = Math.Max(1, value); SetDirty(); } }
+        public Vector2 cellSize => m_CellSize;
+        public Vector2 spacing => m_Spacing;
 
         public override void SetLayoutHorizontal() => Arrange();
         public override void SetLayoutVertical() => Arrange();
@@ -72,9 +64,7 @@ namespace UnityEngine.UI
             var kids = rectChildren;
             int n = kids.Count;
             if (n == 0) return;
-            int cols = m_Constraint == Constraint.FixedColumnCount ? m_ConstraintCount
-                : m_Constraint == Constraint.FixedRowCount ? (n + m_ConstraintCount - 1) / m_ConstraintCount
-                : Math.Max(1, Mathf.FloorToInt((rectTransform.rect.width - m_Padding.horizontal + m_Spacing.x + 0.001f) / (m_CellSize.x + m_Spacing.x)));
+            int cols = Math.Max(1, Mathf.FloorToInt((rectTransform.rect.width - m_Padding.horizontal + m_Spacing.x + 0.001f) / (m_CellSize.x + m_Spacing.x)));
             for (int i = 0; i < n; i++)
             {
                 var c = kids[i];

@@ -99,6 +99,19 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+
+        /// <summary>No enclosing enabled group (up to one that ignores its parents) has the flag off.</summary>
+        internal static bool Allows(Transform t, Func<CanvasGroup, bool> flag)
+        {
+            for (; t != null; t = t.parent)
+                foreach (var g in t.GetComponents<CanvasGroup>())
+                {
+                    if (!g.enabled) continue;
+                    if (!flag(g)) return false;
+                    if (g.ignoreParentGroups) return true;
+                }
+            return true;
+        }
     }
 
     [Flags]

@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine (UnityEngine): Application, Screen, Input and their enums (values set by the host).
 using System;
-using System.Collections.Generic;
-using System.IO;
 
 namespace UnityEngine
 {
@@ -22,36 +20,13 @@ namespace UnityEngine
 
     public static class Application
     {
-        static string _persistentDataPath;
-
-        static Application() { Engine.Booting += () => OpenedUrls.Clear(); }
-
         public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         public static bool isEditor => false;
         public static bool isPlaying => true;
         public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string bundleIdentifier { get; set; } = "com.studio.game";
 
-        // A folder under the system temp dir unless the host names another; created on first use.
-        public static string persistentDataPath
-        {
-            get
-            {
-                _persistentDataPath ??= Path.Combine(Path.GetTempPath(), bundleIdentifier);
-                Directory.CreateDirectory(_persistentDataPath);
-                return _persistentDataPath;
-            }
-            set { _persistentDataPath = value; }
-        }
-
-        // Every URL the game opened (cleared at boot).
-        public static readonly List<string> OpenedUrls = new List<string>();
-
-        public static void OpenURL(string url)
-        {
-            OpenedUrls.Add(url);
-            Console.Out.WriteLine("OpenURL " + url);
-        }
+        public static void OpenURL(string url) => Console.Out.WriteLine("OpenURL " + url);
     }
 
     public static class Screen

@@ -11,21 +11,15 @@ namespace UnityEngine
         static string Text(object message) => message == null ? "Null" : Convert.ToString(message, CultureInfo.InvariantCulture);
 
         public static void Log(object message) => Console.Out.WriteLine(Text(message));
-        public static void Log(object message, Object context) => Log(message);
         public static void LogFormat(string format, params object[] args) => Log(Format(format, args));
         public static void LogFormat(Object context, string format, params object[] args) => Log(Format(format, args));
 
         public static void LogWarning(object message) => Console.Out.WriteLine("Warning: " + Text(message));
-        public static void LogWarning(object message, Object context) => LogWarning(message);
         public static void LogWarningFormat(string format, params object[] args) => LogWarning(Format(format, args));
-        public static void LogWarningFormat(Object context, string format, params object[] args) => LogWarning(Format(format, args));
 
         public static void LogError(object message) => Console.Out.WriteLine("Error: " + Text(message));
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogErrorFormat(string format, params object[] args) => LogError(Format(format, args));
-        public static void LogErrorFormat(Object context, string format, params object[] args) => LogError(Format(format, args));
 
         public static void LogException(Exception exception) => LogError(exception);
-        public static void LogException(Exception exception, Object context) => LogError(exception);
     }
 }

@@ -20,7 +20,7 @@ namespace UnityEngine
         internal const int DdolScene = -1;
         internal static int SceneForNew => SceneManager.NewObjectScene;
         static double _fixedAcc;
-        static int _fixedSteps, _phase;
+        static int _fixedSteps;
 
         public static event Action Booting;
         public static event Action InputUpdate;
@@ -32,7 +32,7 @@ namespace UnityEngine
         {
             BootId++;
             Objects.Clear(); Coroutines.Clear(); Operations.Clear(); _destroy.Clear();
-            MakingTemplate = false; Hold = 0; _fixedAcc = 0; _fixedSteps = 0; _phase = 0;
+            MakingTemplate = false; Hold = 0; _fixedAcc = 0; _fixedSteps = 0;
             Time.Reset();
             SceneManager.Reset();
             Resources.Reset(resourcesRoot);
@@ -59,7 +59,6 @@ namespace UnityEngine
             while (fdt > 0 && _fixedAcc >= fdt - 1e-6)
             {
                 _fixedAcc -= fdt;
-                Time._fixedTime += fdt;
                 _fixedSteps++;
                 Time._inFixed = true;
                 try { SendAll("FixedUpdate"); StepBodies(fdt); RunCoroutines(1); }
@@ -70,9 +69,7 @@ namespace UnityEngine
             RunCoroutines(0);
             SendAll("LateUpdate");
             Guard(TweenUpdate);
-            _phase = 2;
             RunCoroutines(2);
-            _phase = 0;
             var due = _destroy.Where(d => d.at <= Time._time + 1e-9).ToList();
             foreach (var d in due) { _destroy.Remove(d); DestroyNow(d.obj); }
         }
@@ -285,7 +282,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner?.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { Owner = owner, Root = routine };
+            var co = new Coroutine { Owner = owner };
             co.Stack.Push(routine);
             Coroutines.Add(co);
             Step(co);
@@ -311,23 +308,16 @@ namespace UnityEngine
                 if (y is IEnumerator ie) { co.Stack.Push(ie); continue; }
                 co.Wait = y;
                 co.Frame = y is WaitForFixedUpdate ? _fixedSteps : Time.frameCount;
-                co.Until = y is WaitForSeconds w ? Time._time + w.Seconds : 0;
-                if (y is WaitForEndOfFrame && _phase == 2) co.Frame = -Time.frameCount;
                 return;
             }
         }
 
         static bool Ready(Coroutine co, int phase)
         {
-            switch (co.Wait)
-            {
-                case WaitForFixedUpdate _: return phase == 1 && _fixedSteps > co.Frame;
-                case WaitForEndOfFrame _: return phase == 2 && co.Frame != -Time.frameCount;
-            }
+            if (co.Wait is WaitForFixedUpdate) return phase == 1 && _fixedSteps > co.Frame;
             if (phase != 0) return false;
             switch (co.Wait)
             {
-                case WaitForSeconds _: return Time.frameCount > co.Frame && Time._time + 1e-6 >= co.Until;
                 case Coroutine c: return c.Done;
                 case AsyncOperation op: return op.isDone;
                 default: return Time.frameCount > co.Frame;
@@ -345,7 +335,7 @@ namespace UnityEngine
         }
 
         // ---------- instantiation ----------
-        internal static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        internal static Object Clone(Object original, Transform parent)
         {
             if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
             if (original is not GameObject && original is not Component)
@@ -370,9 +360,8 @@ namespace UnityEngine
                 foreach (var kv in map)
                     if (kv.Key is Component c) { Serial.CopyFields(c, kv.Value, map); Serial.AfterLoad(kv.Value); }
                 root.name = src.name + "(Clone)";
-                if (parent) root._transform.SetParent(parent, worldStays);
+                if (parent) root._transform.SetParent(parent, false);
                 else if (src._transform._parent != null) { root._transform.position = src._transform.position; root._transform.rotation = src._transform.rotation; }
-                if (pos.HasValue) { root._transform.position = pos.Value; root._transform.rotation = rot.Value; }
             }
             finally { Hold--; MakingTemplate = mk; }
             Wake(root);

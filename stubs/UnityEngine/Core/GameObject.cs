@@ -34,7 +34,6 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool CompareTag(string t) => tag == t;
         public int layer { get; set; }
-        public bool isStatic { get; set; }
         public Scene scene => new Scene(_transform.root.gameObject._scene);
         public bool activeSelf => _active;
         public bool activeInHierarchy => _active && (_transform._parent == null || _transform._parent._go.activeInHierarchy);
@@ -67,12 +66,9 @@ namespace UnityEngine
         public T GetComponent<T>() { foreach (var c in _comps) if (c is T t) return t; return default; }
         public Component GetComponent(Type type) => _comps.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => _comps.OfType<T>().ToArray();
-        public Component[] GetComponents(Type type) => _comps.Where(type.IsInstanceOfType).ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => Down(includeInactive).OfType<T>().FirstOrDefault();
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => Down(includeInactive).FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Down(includeInactive).OfType<T>().ToArray();
         public T GetComponentInParent<T>(bool includeInactive = false) => Up(includeInactive).OfType<T>().FirstOrDefault();
-        public Component GetComponentInParent(Type type, bool includeInactive = false) => Up(includeInactive).FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => Up(includeInactive).OfType<T>().ToArray();
 
         IEnumerable<Component> Down(bool inactive)
@@ -88,11 +84,6 @@ namespace UnityEngine
                 if (inactive || t._go.activeInHierarchy)
                     foreach (var c in t._go._comps.ToArray()) yield return c;
         }
-
-        public static GameObject Find(string name) => Engine.Find(name) is GameObject g && g.activeInHierarchy ? g : null;
-        public static GameObject FindWithTag(string tag) => Engine.SceneObjects.FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.SceneObjects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 
     public class Component : Object
@@ -109,12 +100,9 @@ namespace UnityEngine
         public T GetComponent<T>() => _go.GetComponent<T>();
         public Component GetComponent(Type type) => _go.GetComponent(type);
         public T[] GetComponents<T>() => _go.GetComponents<T>();
-        public Component[] GetComponents(Type type) => _go.GetComponents(type);
         public T GetComponentInChildren<T>(bool includeInactive = false) => _go.GetComponentInChildren<T>(includeInactive);
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => _go.GetComponentInChildren(type, includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => _go.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>(bool includeInactive = false) => _go.GetComponentInParent<T>(includeInactive);
-        public Component GetComponentInParent(Type type, bool includeInactive = false) => _go.GetComponentInParent(type, includeInactive);
         public T[] GetComponentsInParent<T>(bool includeInactive = false) => _go.GetComponentsInParent<T>(includeInactive);
     }
 
@@ -132,9 +120,5 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.Stop(); }
-        public void StopCoroutine(IEnumerator routine) { foreach (var c in Engine.Coroutines.Where(c => c.Owner == this && c.Root == routine).ToList()) c.Stop(); }
-        public void StopAllCoroutines() { foreach (var c in Engine.Coroutines.Where(c => c.Owner == this).ToList()) c.Stop(); }
-        public static void print(object message) => Debug.Log(message);
     }
 }

@@ -23,7 +23,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             var o = LoadAsset(path);
@@ -78,7 +77,8 @@ namespace UnityEngine
 
         static bool IsEvent(Type t) => typeof(UnityEventBase).IsAssignableFrom(t);
         internal static bool IsPlainClass(Type t) => t.IsClass && !t.IsAbstract && !IsEvent(t) && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
-            && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System") && t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+            && t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System") && HasBlankCtor(t);
+        static bool HasBlankCtor(Type t) => t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
         static Type ListItem(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
 
         /// <summary>After creation: no serialized event, [Serializable] class, array or List field stays null.</summary>
@@ -262,7 +262,7 @@ namespace UnityEngine
             if (v is JObject jo && !ft.IsPrimitive && ft != typeof(string))
             {
                 var t = jo["$type"] != null ? FindType((string)jo["$type"]) ?? ft : ft;
-                bool plain = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+                bool plain = HasBlankCtor(t);
                 // Like the engine, a [Serializable] class without a parameterless constructor is
                 // made without running one and then filled.
                 if (plain || t.IsValueType || t.IsSerializable && !t.IsAbstract)

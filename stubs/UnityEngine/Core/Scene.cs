@@ -14,16 +14,7 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { _handle = handle; }
         SceneManager.Loaded Info => SceneManager.Info(_handle);
         public string name => _handle == Engine.DdolScene ? "DontDestroyOnLoad" : Info?.Name;
-        public int buildIndex => _handle == Engine.DdolScene ? -1 : Info?.Index ?? -1;
-        public string path => name;
         public bool isLoaded => _handle == Engine.DdolScene || Info != null;
-        public int handle => _handle;
-        public bool IsValid() => isLoaded;
-        public GameObject[] GetRootGameObjects()
-        {
-            int h = _handle;
-            return Engine.SceneObjects.Where(g => g.transform.parent == null && g._scene == h).ToArray();
-        }
         public static bool operator ==(Scene a, Scene b) => a._handle == b._handle;
         public static bool operator !=(Scene a, Scene b) => a._handle != b._handle;
         public override bool Equals(object o) => o is Scene s && s._handle == _handle;
@@ -32,18 +23,15 @@ namespace UnityEngine.SceneManagement
 
     public static class SceneManager
     {
-        internal class Loaded { public int Handle, Index; public string Name; }
+        internal class Loaded { public int Handle; public string Name; }
         static readonly Dictionary<int, (string name, Action build)> _registered = new Dictionary<int, (string, Action)>();
         static readonly List<Loaded> _loaded = new List<Loaded>();
         static int _active, _building, _nextHandle;
         static bool _firstLoadDone;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
         public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCountInBuildSettings => _registered.Count == 0 ? 0 : _registered.Keys.Max() + 1;
-        public static int sceneCount => _loaded.Count;
         internal static int NewObjectScene => _building != 0 ? _building : _active;
         internal static Loaded Info(int h) => _loaded.FirstOrDefault(l => l.Handle == h);
 
@@ -51,29 +39,17 @@ namespace UnityEngine.SceneManagement
         {
             _registered.Clear(); _loaded.Clear(); _building = 0; _firstLoadDone = false;
             // handlers of objects from a previous boot are forgotten with them
-            sceneLoaded = Live(sceneLoaded); sceneUnloaded = Live(sceneUnloaded); activeSceneChanged = Live(activeSceneChanged);
+            sceneLoaded = Live(sceneLoaded); activeSceneChanged = Live(activeSceneChanged);
             _active = ++_nextHandle;
-            _loaded.Add(new Loaded { Handle = _active, Index = -1, Name = "" });
+            _loaded.Add(new Loaded { Handle = _active, Name = "" });
         }
         static T Live<T>(T d) where T : Delegate =>
             d == null ? null : (T)Delegate.Combine(d.GetInvocationList().Where(x => x.Target is not Object o || o._boot == Engine.BootId).ToArray());
         internal static void Register(int index, string name, Action build) => _registered[index] = (name, build);
 
         public static Scene GetActiveScene() => new Scene(_active);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded || scene._handle == Engine.DdolScene) return false;
-            var old = GetActiveScene();
-            _active = scene._handle;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => new Scene(_loaded[index].Handle);
-        public static Scene GetSceneByName(string name) => new Scene(_loaded.FirstOrDefault(l => l.Name == name)?.Handle ?? 0);
-        public static Scene GetSceneByBuildIndex(int index) => new Scene(_loaded.FirstOrDefault(l => l.Index == index)?.Handle ?? 0);
 
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Queue(Lookup(sceneBuildIndex), mode);
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(Lookup(sceneName), mode);
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) => Queue(Lookup(sceneBuildIndex), mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Queue(Lookup(sceneName), mode);
 
@@ -114,11 +90,9 @@ namespace UnityEngine.SceneManagement
             {
                 foreach (var go in Engine.SceneObjects.Where(g => g.transform.parent == null && g._scene != Engine.DdolScene).ToList())
                     Engine.DestroyNow(go);
-                var gone = _loaded.ToList();
                 _loaded.Clear();
-                foreach (var l in gone) sceneUnloaded?.Invoke(new Scene(l.Handle));
             }
-            var info = new Loaded { Handle = ++_nextHandle, Index = index, Name = name };
+            var info = new Loaded { Handle = ++_nextHandle, Name = name };
             _loaded.Add(info);
             _building = info.Handle;
             Engine.Hold++;

@@ -7,23 +7,19 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double _time, _unscaled, _fixedTime;
+        internal static double _time, _unscaled;
         internal static float _dt, _udt;
         internal static bool _inFixed;
         public static float deltaTime => _inFixed ? fixedDeltaTime : _dt;
         public static float unscaledDeltaTime => _inFixed ? fixedDeltaTime : _udt;
-        public static float time => _inFixed ? (float)_fixedTime : (float)_time;
-        public static float fixedTime => (float)_fixedTime;
-        public static float unscaledTime => (float)_unscaled;
         public static float realtimeSinceStartup => (float)_unscaled;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
 
         internal static void Reset()
         {
-            _time = _unscaled = _fixedTime = 0; _dt = _udt = 0; _inFixed = false;
+            _time = _unscaled = 0; _dt = _udt = 0; _inFixed = false;
             fixedDeltaTime = 0.02f; timeScale = 1f; frameCount = 0;
         }
     }
@@ -33,22 +29,14 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour Owner;
-        internal IEnumerator Root;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal object Wait;
-        internal double Until;
         internal int Frame;
         internal bool Done;
         internal void Stop() { Done = true; Engine.Coroutines.Remove(this); }
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal readonly float Seconds;
-        public WaitForSeconds(float seconds) { Seconds = seconds; }
-    }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -97,13 +85,6 @@ namespace UnityEngine
         public bool isDone { get; private set; }
         public virtual float progress { get => isDone ? 1f : _progress; protected internal set => _progress = value; }
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-        public event Action<AsyncOperation> completed
-        {
-            add { if (isDone) value(this); else _completed += value; }
-            remove => _completed -= value;
-        }
-        Action<AsyncOperation> _completed;
 
         public AsyncOperation() { Engine.Operations.Add(this); }
         /// <summary>Called once per frame until done.</summary>
@@ -113,8 +94,6 @@ namespace UnityEngine
             if (isDone) return;
             isDone = true;
             Engine.Operations.Remove(this);
-            var c = _completed; _completed = null;
-            c?.Invoke(this);
         }
     }
 }

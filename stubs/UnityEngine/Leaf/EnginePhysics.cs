@@ -15,7 +15,7 @@ namespace UnityEngine
         public static void Collide(GameObject target, GameObject other)
         {
             if (!Reachable(target)) return;
-            var c = MakeCollision(target, other);
+            var c = NewCollision();
             if (Physics.Touching.Add((target, other))) SendMessage(target, "OnCollisionEnter", c);
             SendMessage(target, "OnCollisionStay", c);
         }
@@ -24,7 +24,7 @@ namespace UnityEngine
         public static void Separate(GameObject target, GameObject other)
         {
             Physics.Touching.Remove((target, other));
-            if (Reachable(target)) SendMessage(target, "OnCollisionExit", MakeCollision(target, other));
+            if (Reachable(target)) SendMessage(target, "OnCollisionExit", NewCollision());
         }
 
         // A target whose colliders are all disabled gets no contacts (one without colliders still does).
@@ -37,19 +37,6 @@ namespace UnityEngine
 
         static Collider ColliderOf(GameObject go) => go ? go.GetComponents<Collider>().FirstOrDefault(c => c.enabled) ?? go.GetComponent<Collider>() : null;
 
-        static Collision MakeCollision(GameObject target, GameObject other)
-        {
-            Collider mine = ColliderOf(target), theirs = ColliderOf(other);
-            var rb = target.GetComponentInParent<Rigidbody>();
-            var orb = other.GetComponentInParent<Rigidbody>();
-            var p = (target.transform.position + other.transform.position) * 0.5f;
-            var n = target.transform.position - other.transform.position;
-            return new Collision
-            {
-                gameObject = other, collider = theirs,
-                contacts = new[] { new ContactPoint { point = p, normal = n.normalized, thisCollider = mine, otherCollider = theirs } },
-                relativeVelocity = (orb ? orb.velocity : Vector3.zero) - (rb ? rb.velocity : Vector3.zero),
-            };
-        }
+        static Collision NewCollision() => new Collision { contacts = new[] { new ContactPoint() } };
     }
 }

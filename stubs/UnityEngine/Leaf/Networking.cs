@@ -15,14 +15,12 @@ namespace UnityEngine.Networking
     /// so runs are repeatable. `error` is set for network failures and HTTP status 400 and up.</summary>
     public class UnityWebRequest : IDisposable
     {
-        Task<(long, byte[], string)> _task;
+        Task<(byte[], string)> _task;
         Operation _op;
 
         public UnityWebRequest(string url, DownloadHandler handler) { this.url = url; downloadHandler = handler; }
         public string url { get; set; }
-        public string method { get; set; } = "GET";
         public DownloadHandler downloadHandler { get; set; }
-        public long responseCode { get; private set; }
         public string error { get; private set; }
         public bool isDone { get; private set; }
         public bool isError => error != null;
@@ -41,36 +39,36 @@ namespace UnityEngine.Networking
 
         static bool Loopback(string host) => host == "localhost" || IPAddress.TryParse(host.Trim('[', ']'), out var ip) && IPAddress.IsLoopback(ip);
 
-        static async Task<(long, byte[], string)> Fetch(string url)
+        static async Task<(byte[], string)> Fetch(string url)
         {
             try
             {
                 var uri = new Uri(url);
                 if (uri.IsFile)
-                    return File.Exists(uri.LocalPath) ? (200, File.ReadAllBytes(uri.LocalPath), null) : (404, null, "Cannot open file " + uri.LocalPath);
+                    return File.Exists(uri.LocalPath) ? (File.ReadAllBytes(uri.LocalPath), null) : (null, "Cannot open file " + uri.LocalPath);
                 // http_proxy is read at each request, so a server started later still receives it.
                 // Nothing but this machine is reached: through a proxy on it, or to a loopback host.
                 string proxy = Environment.GetEnvironmentVariable("http_proxy");
                 if (!(Uri.TryCreate(proxy, UriKind.Absolute, out var proxyUri) && Loopback(proxyUri.Host)) && !Loopback(uri.Host))
-                    return (0, null, "Cannot resolve destination host");
+                    return (null, "Cannot resolve destination host");
                 using var http = new HttpClient(new HttpClientHandler { UseProxy = !string.IsNullOrEmpty(proxy), Proxy = string.IsNullOrEmpty(proxy) ? null : new WebProxy(proxy) })
                     { Timeout = TimeSpan.FromSeconds(20) };
                 using var resp = await http.GetAsync(uri).ConfigureAwait(false);
                 var data = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
                 int code = (int)resp.StatusCode;
-                return (code, data, code >= 400 ? "HTTP/1.1 " + code + " " + resp.ReasonPhrase : null);
+                return (data, code >= 400 ? "HTTP/1.1 " + code + " " + resp.ReasonPhrase : null);
             }
             catch (HttpRequestException e) when (e.InnerException is SocketException s && s.SocketErrorCode == SocketError.HostNotFound)
-            { return (0, null, "Cannot resolve destination host"); }
-            catch (HttpRequestException) { return (0, null, "Cannot connect to destination host"); }
-            catch (TaskCanceledException) { return (0, null, "Request timeout"); }
-            catch (Exception e) { return (0, null, e.Message); }
+            { return (null, "Cannot resolve destination host"); }
+            catch (HttpRequestException) { return (null, "Cannot connect to destination host"); }
+            catch (TaskCanceledException) { return (null, "Request timeout"); }
+            catch (Exception e) { return (null, e.Message); }
         }
 
         void Complete()
         {
-            var (code, data, err) = _task.Wait(TimeSpan.FromSeconds(30)) ? _task.Result : (0L, null, "Request timeout");
-            responseCode = code; error = err;
+            var (data, err) = _task.Wait(TimeSpan.FromSeconds(30)) ? _task.Result : (null, "Request timeout");
+            error = err;
             if (downloadHandler != null) downloadHandler.data = data;
             isDone = true;
         }
@@ -135,7 +133,6 @@ namespace UnityEngine
         }
         public bool isStreamedSceneAssetBundle => _scenes.Length > 0;
         public string[] GetAllScenePaths() => (string[])_scenes.Clone();
-        public bool Unloaded { get; private set; }
-        public void Unload(bool unloadAllLoadedObjects) { Unloaded = true; _scenes = new string[0]; }
+        public void Unload(bool unloadAllLoadedObjects) => _scenes = new string[0];
     }
 }

@@ -16,21 +16,19 @@ namespace UnityEngine
 
     /// <summary>A body that integrates its velocity and angular velocity into its Transform each fixed step.
     /// Forces are applied at the next step, like the engine; no gravity and no contacts are simulated.
-    /// The inertia about every axis is taken as the mass.</summary>
+    /// The mass (and the inertia about every axis) is 1.</summary>
     public class Rigidbody : Component
     {
-        public float mass = 1f;
-        public bool useGravity = true;
+        const float Mass = 1f;
         public bool isKinematic;
         public RigidbodyConstraints constraints;
         public float maxAngularVelocity = 7f;
-        public Vector3 centerOfMass;
         [NonSerialized] Vector3 _v, _w, _dv, _accel, _dw, _angAccel;
 
         public Vector3 velocity { get => _v; set => _v = value; }
         public Vector3 angularVelocity { get => _w; set => _w = value; }
-        public Vector3 position { get => transform.position; set => transform.position = value; }
-        public Quaternion rotation { get => transform.rotation; set => transform.rotation = value; }
+        public Vector3 position => transform.position;
+        public Quaternion rotation => transform.rotation;
 
         public bool freezeRotation
         {
@@ -44,12 +42,11 @@ namespace UnityEngine
         void Add(Vector3 f, ForceMode mode, ref Vector3 accel, ref Vector3 dv)
         {
             if (isKinematic) return;
-            float m = mass > 0f ? mass : 1f;
             switch (mode)
             {
-                case ForceMode.Force: accel += f / m; break;
+                case ForceMode.Force: accel += f / Mass; break;
                 case ForceMode.Acceleration: accel += f; break;
-                case ForceMode.Impulse: dv += f / m; break;
+                case ForceMode.Impulse: dv += f / Mass; break;
                 default: dv += f; break;
             }
         }
@@ -84,46 +81,35 @@ namespace UnityEngine
         [SerializeField] bool m_Enabled = true;
         public bool isTrigger;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
     }
     public class BoxCollider : Collider { }
     public class SphereCollider : Collider { }
-    public class CapsuleCollider : Collider { }
-    public class MeshCollider : Collider { }
 
-    public struct ContactPoint
-    {
-        public Vector3 point, normal;
-        public Collider thisCollider, otherCollider;
-    }
+    public struct ContactPoint { }
 
-    /// <summary>A contact as the host reports it: the other object, its collider and body, one contact point.</summary>
+    /// <summary>A contact as the host reports it: one contact point.</summary>
     public class Collision
     {
-        public GameObject gameObject { get; internal set; }
-        public Collider collider { get; internal set; }
-        public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : gameObject.GetComponentInParent<Rigidbody>();
-        public Transform transform => gameObject.transform;
         public ContactPoint[] contacts { get; internal set; }
-        public Vector3 relativeVelocity { get; internal set; }
     }
 
     public static class Physics
     {
-        static readonly HashSet<(int, int)> _ignored = new HashSet<(int, int)>();
         internal static readonly HashSet<(GameObject, GameObject)> Touching = new HashSet<(GameObject, GameObject)>();
-        public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 
         static Physics()
         {
-            Engine.Booting += () => { _ignored.Clear(); Touching.Clear(); gravity = new Vector3(0f, -9.81f, 0f); };
+            Engine.Booting += () => { Touching.Clear(); _ignoredLayers.Clear(); };
         }
 
-        static (int, int) Pair(int a, int b) => a < b ? (a, b) : (b, a);
+        static readonly HashSet<(int, int)> _ignoredLayers = new HashSet<(int, int)>();
+
+        /// <summary>Recorded (and printed): contacts come from the host, which chooses what touches.</summary>
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
-            if (ignore) _ignored.Add(Pair(layer1, layer2)); else _ignored.Remove(Pair(layer1, layer2));
+            var pair = (Math.Min(layer1, layer2), Math.Max(layer1, layer2));
+            if (ignore ? _ignoredLayers.Add(pair) : _ignoredLayers.Remove(pair))
+                Debug.Log("Physics: layers " + layer1 + " and " + layer2 + (ignore ? " ignore each other" : " collide again"));
         }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => _ignored.Contains(Pair(layer1, layer2));
     }
 }

@@ -8,8 +8,8 @@ namespace UnityEngine
     {
         [NonSerialized] protected int _width, _height;
         protected internal Texture() { }
-        public virtual int width { get => _width; set => _width = value; }
-        public virtual int height { get => _height; set => _height = value; }
+        public int width => _width;
+        public int height => _height;
     }
 
     public class Texture2D : Texture
@@ -58,9 +58,9 @@ namespace UnityEngine
         [NonSerialized] Dictionary<string, Texture> _tex;
         [NonSerialized] Dictionary<string, Color> _col;
         [NonSerialized] Dictionary<string, Vector2> _off;
-        public Dictionary<string, Texture> Textures => _tex ??= new Dictionary<string, Texture>();
+        Dictionary<string, Texture> Textures => _tex ??= new Dictionary<string, Texture>();
         public Dictionary<string, Color> Colors => _col ??= new Dictionary<string, Color>();
-        public Dictionary<string, Vector2> Offsets => _off ??= new Dictionary<string, Vector2>();
+        Dictionary<string, Vector2> Offsets => _off ??= new Dictionary<string, Vector2>();
 
         Material() { }
         public Material(Material source)
@@ -74,7 +74,6 @@ namespace UnityEngine
         public void SetTexture(string name, Texture value) => Textures[name] = value;
         public Texture GetTexture(string name) => Textures.TryGetValue(name, out var t) ? t : null;
         public void SetColor(string name, Color value) => Colors[name] = value;
-        public Color GetColor(string name) => Colors.TryGetValue(name, out var c) ? c : default;
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Color color { get => Colors.TryGetValue("_Color", out var c) ? c : Color.white; set => SetColor("_Color", value); }
         public Vector2 mainTextureOffset { get => Offsets.TryGetValue("_MainTex", out var o) ? o : default; set => Offsets["_MainTex"] = value; }
@@ -82,10 +81,8 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        [SerializeField] bool m_Enabled = true;
         [SerializeField] Material m_Material;
         [NonSerialized] bool _own;
-        public bool enabled { get => m_Enabled; set => m_Enabled = value; }
         public Material sharedMaterial { get => m_Material; set { m_Material = value; _own = false; } }
 
         /// <summary>The renderer's own copy of its shared material, made on first use.</summary>
@@ -100,7 +97,6 @@ namespace UnityEngine
         }
     }
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
 
     /// <summary>Records parameters (by name) and the states played, in order.</summary>
     public class Animator : Behaviour
@@ -109,27 +105,18 @@ namespace UnityEngine
         [NonSerialized] List<string> _played;
         public Dictionary<string, object> Parameters => _params ??= new Dictionary<string, object>();
         public List<string> PlayedStates => _played ??= new List<string>();
-        public float speed = 1f;
 
         public void SetBool(string name, bool value) => Parameters[name] = value;
         public void SetFloat(string name, float value) => Parameters[name] = value;
         public bool GetBool(string name) => Parameters.TryGetValue(name, out var v) && v is bool b && b;
-        public float GetFloat(string name) => Parameters.TryGetValue(name, out var v) && v is float f ? f : 0f;
         public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => PlayedStates.Add(stateName);
     }
 
-    /// <summary>Records emission (on/off and rate) and whether it plays.</summary>
+    /// <summary>Records emission (on/off and rate).</summary>
     public class ParticleSystem : Component
     {
         [SerializeField] bool m_EmissionEnabled = true;
         [SerializeField] float m_Rate = 10f;
-        [SerializeField] bool m_PlayOnAwake = true;
-        [NonSerialized] bool _playing;
-
-        void Awake() => _playing = m_PlayOnAwake;
-        public bool isPlaying => _playing;
-        public void Play() => _playing = true;
-        public void Stop() => _playing = false;
         public EmissionModule emission => new EmissionModule(this);
 
         public struct MinMaxCurve
@@ -144,7 +131,6 @@ namespace UnityEngine
             readonly ParticleSystem _ps;
             internal EmissionModule(ParticleSystem ps) { _ps = ps; }
             public bool enabled { get => _ps.m_EmissionEnabled; set => _ps.m_EmissionEnabled = value; }
-            public MinMaxCurve rateOverTime { get => _ps.m_Rate; set => _ps.m_Rate = value.constant; }
             public MinMaxCurve rate { get => _ps.m_Rate; set => _ps.m_Rate = value.constant; }
         }
     }
@@ -153,7 +139,6 @@ namespace UnityEngine
     public struct Keyframe
     {
         public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
         public Keyframe(float time, float value, float inTangent, float outTangent)
         {
             this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
@@ -168,7 +153,6 @@ namespace UnityEngine
         public Keyframe[] keys = new Keyframe[0];
         public AnimationCurve() { }
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
-        public int length => keys.Length;
 
         public float Evaluate(float time)
         {
