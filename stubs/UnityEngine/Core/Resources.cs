@@ -265,7 +265,7 @@ namespace UnityEngine
                 bool plain = HasBlankCtor(t);
                 // Like the engine, a [Serializable] class without a parameterless constructor is
                 // made without running one and then filled.
-                if (plain || t.IsValueType || t.IsSerializable && !t.IsAbstract)
+                if (plain || t.IsValueType || t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract)
                 {
                     var o = plain || t.IsValueType ? Activator.CreateInstance(t, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
                     Fill(o, jo, ctx);
