@@ -157,10 +157,12 @@ public class MenuTests
     public void MusicAndSoundTogglesAreSavedAndAppliedAlsoAtTheNextStart()
     {
         string prefs = Prefs();
-        string output = Harness.Play("tap Music Toggle\ntap Sound Toggle", prefs);
+        string output = Harness.Play("tap Settings\ntap Music Toggle\ntap Sound Toggle\ntap Close Settings\ninspect Settings Screen", prefs);
 
         Assert.Contains("Wwise SetState Music = Off", Harness.After(output, "tap Music Toggle"));
         Assert.Contains("Wwise SetState Audio = Off", Harness.After(output, "tap Sound Toggle"));
+        Assert.Contains("Settings Screen (inactive)", Harness.After(output, "inspect Settings Screen"));
+        Assert.Contains("Ads: banner shown", Harness.After(output, "tap Settings"));
         var saved = Harness.Saved(prefs);
         Assert.Equal(0, (int)saved["musicstate"]);
         Assert.Equal(0, (int)saved["audiostate"]);
