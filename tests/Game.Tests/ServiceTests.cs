@@ -250,6 +250,34 @@ public class ServiceTests
     }
 
     [Fact]
+    public void AssetBundleManagerKeepsADownloadedSceneBundleAndAFailedDownloadChangesNothing()
+    {
+        string proxy = Environment.GetEnvironmentVariable("http_proxy");
+        InHouseAdServer server = InHouseAdServer.Start(Path.Combine(Harness.Root, "Assets", "Server"));
+        try
+        {
+            Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
+            Harness.Boot();
+            LevelData remote = WorldSettings.Instance.LevelCollections[1].Levels[1];
+            AssetBundleManager bundles = AssetBundleManager.Instance;
+            bundles.StartCoroutine(bundles.LoadAssetBundleForScene(remote));
+            Harness.Wait(0.1f);
+            var bundle = Harness.Get<AssetBundle>(bundles, "_loadedBundle");
+            Assert.Equal("Assets/Scenes/Forest 2.unity", Assert.Single(bundle.GetAllScenePaths()));
+
+            server.Dispose();
+            bundles.StartCoroutine(bundles.LoadAssetBundleForScene(remote));
+            Harness.Wait(0.1f);
+            Assert.Same(bundle, Harness.Get<AssetBundle>(bundles, "_loadedBundle"));
+        }
+        finally
+        {
+            server.Dispose();
+            Environment.SetEnvironmentVariable("http_proxy", proxy);
+        }
+    }
+
+    [Fact]
     public void InHouseAdsReportNoInventoryServerErrorAndUnreachableServer()
     {
         string folder = Directory.CreateTempSubdirectory("game-test-").FullName;
@@ -261,7 +289,6 @@ public class ServiceTests
         InHouseAdServer server = InHouseAdServer.Start(folder);
         try
         {
-            // HttpClient reads http_proxy once per process; later servers take the first one's port.
             Environment.SetEnvironmentVariable("http_proxy", server.ProxyUrl);
             Harness.Boot();
             var failures = new List<string>();
