@@ -6,19 +6,15 @@ namespace DG.Tweening
 {
     public static class ShortcutExtensions
     {
-        static Tweener V3(Transform target, DOGetter<Vector3> g, DOSetter<Vector3> s, Vector3 end, float duration) =>
-            DOTween.Make(g, s, end, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b, null, target);
-
         public static Tweener DOScale(this Transform target, Vector3 endValue, float duration) =>
-            V3(target, () => target.localScale, v => target.localScale = v, endValue, duration);
+            DOTween.Linear(() => target.localScale, v => target.localScale = v, endValue, duration, target);
 
         public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration) =>
-            V3(target, () => target.localPosition, v => target.localPosition = v, endValue, duration);
+            DOTween.Linear(() => target.localPosition, v => target.localPosition = v, endValue, duration, target);
 
         /// <summary>Moves only the local x; y and z keep whatever they are at each step.</summary>
         public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration) =>
-            DOTween.Make(() => target.localPosition.x, x => { var p = target.localPosition; p.x = x; target.localPosition = p; },
-                endValue, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b, null, target);
+            DOTween.Linear(() => target.localPosition.x, x => { var p = target.localPosition; p.x = x; target.localPosition = p; }, endValue, duration, target);
 
         /// <summary>
         /// Fast: to the Euler end by the shortest turn on each axis; FastBeyond360: through the full Euler
@@ -29,11 +25,11 @@ namespace DG.Tweening
             if (mode == RotateMode.WorldAxisAdd || mode == RotateMode.LocalAxisAdd)
             {
                 Quaternion from = Quaternion.identity;
-                return V3(target, () => { from = target.rotation; return Vector3.zero; },
+                return DOTween.Linear(() => { from = target.rotation; return Vector3.zero; },
                     v => target.rotation = mode == RotateMode.WorldAxisAdd ? Quaternion.Euler(v) * from : from * Quaternion.Euler(v),
-                    endValue, duration);
+                    endValue, duration, target);
             }
-            var t = V3(target, () => target.eulerAngles, v => target.eulerAngles = v, endValue, duration);
+            var t = DOTween.Linear(() => target.eulerAngles, v => target.eulerAngles = v, endValue, duration, target);
             if (mode == RotateMode.Fast)
                 ((TweenerCore<Vector3>)t).adjust = (s, e) => new Vector3(s.x + Turn(e.x - s.x), s.y + Turn(e.y - s.y), s.z + Turn(e.z - s.z));
             return t;
@@ -53,7 +49,6 @@ namespace DG.Tweening
 
         /// <summary>The end fill is clamped to 0..1.</summary>
         public static Tweener DOFillAmount(this Image target, float endValue, float duration) =>
-            DOTween.Make(() => target.fillAmount, f => target.fillAmount = f, Mathf.Clamp01(endValue), duration,
-                (a, b, t) => a + (b - a) * t, (a, b) => a + b, null, target);
+            DOTween.Linear(() => target.fillAmount, f => target.fillAmount = f, Mathf.Clamp01(endValue), duration, target);
     }
 }

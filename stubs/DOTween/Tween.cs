@@ -51,13 +51,20 @@ namespace DG.Tweening
         public static Sequence Sequence() { var s = new Sequence(); Add(s); return s; }
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration) =>
-            Make(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b);
+            Linear(getter, setter, endValue, duration);
 
         public static Tweener To(DOGetter<Vector2> getter, DOSetter<Vector2> setter, Vector2 endValue, float duration) =>
             Make(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b);
 
         public static Tweener To(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration) =>
-            Make(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b);
+            Linear(getter, setter, endValue, duration);
+
+        /// <summary>A tween moving straight from the start value to the end value (relative: start plus end).</summary>
+        internal static Tweener Linear(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration, object target = null) =>
+            Make(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b, null, target);
+
+        internal static Tweener Linear(DOGetter<Vector3> getter, DOSetter<Vector3> setter, Vector3 endValue, float duration, object target = null) =>
+            Make(getter, setter, endValue, duration, (a, b, t) => a + (b - a) * t, (a, b) => a + b, null, target);
 
         /// <summary>
         /// Shakes the value along direction and back to its start: about vibrato swings per second, each

@@ -192,11 +192,18 @@ namespace UnityEngine
         {
             if (c.Dead || !c._go.activeInHierarchy) return;
             if (!c._awoken) { c._awoken = true; Call(c, "Awake"); }
-            if (!c.Dead && !c._onEnabled && (c is not Behaviour b || b._enabled) && c._go.activeInHierarchy)
-            {
-                c._onEnabled = true;
-                Call(c, "OnEnable");
-            }
+            if (!c.Dead && (c is not Behaviour b || b._enabled)) Enable(c);
+        }
+
+        /// <summary>OnEnable once, while the object is active; OnDisable once, while enabled.</summary>
+        static void Enable(Component c)
+        {
+            if (!c._onEnabled && c._go.activeInHierarchy) { c._onEnabled = true; Call(c, "OnEnable"); }
+        }
+
+        static void Disable(Component c)
+        {
+            if (c._onEnabled) { c._onEnabled = false; Call(c, "OnDisable"); }
         }
 
         internal static void WakeAsset(ScriptableObject so)
@@ -214,15 +221,14 @@ namespace UnityEngine
 
         static void SleepOne(Component c)
         {
-            if (c._onEnabled) { c._onEnabled = false; Call(c, "OnDisable"); }
+            Disable(c);
             if (c is MonoBehaviour) foreach (var co in Coroutines.Where(x => x.Owner == c).ToList()) co.Stop();
         }
 
         internal static void EnabledChanged(Behaviour b)
         {
             if (b._go == null || b._go._template || !b._awoken) return;
-            if (!b._enabled) { if (b._onEnabled) { b._onEnabled = false; Call(b, "OnDisable"); } }
-            else if (!b._onEnabled && b._go.activeInHierarchy) { b._onEnabled = true; Call(b, "OnEnable"); }
+            if (b._enabled) Enable(b); else Disable(b);
         }
 
         // ---------- destruction ----------

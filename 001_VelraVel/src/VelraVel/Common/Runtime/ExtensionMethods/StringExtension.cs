@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Reflection;
 using System.Text;
 
 namespace VelraVel.Common.Runtime.ExtensionMethods
@@ -44,12 +42,11 @@ namespace VelraVel.Common.Runtime.ExtensionMethods
         /// </summary>
         public static T GetValueFromDescription<T>(this string description) where T : Enum
         {
-            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static))
+            foreach (T value in Enum.GetValues(typeof(T)))
             {
-                var attribute = field.GetCustomAttribute<DescriptionAttribute>();
-                if ((attribute != null && attribute.Description == description) || field.Name == description)
+                if (value.GetDescription() == description || value.ToString() == description)
                 {
-                    return (T) field.GetValue(null);
+                    return value;
                 }
             }
 
