@@ -50,6 +50,7 @@ public static class Program
             Run(line);
         }
 
+        Engine.Quit();
         return 0;
     }
 
@@ -112,6 +113,7 @@ public static class Program
                 Show();
                 return;
             case "quit":
+                Engine.Quit();
                 Environment.Exit(0);
                 return;
         }

@@ -32,6 +32,11 @@ public class AdBanner : MonoBehaviour
 
     public void Hide()
     {
+        if (_inHouseBanner != null)
+        {
+            _inHouseBanner.gameObject.SetActive(false);
+        }
+
         AdvertManager.Instance.HideBanner();
     }
 }

@@ -43,7 +43,8 @@ public class GameOverTimeText : GameOverComponent
         int seconds = (int)(time % 60);
         int mtseconds = (int)(((time % 60) - seconds) * 1000);
 
-        // A fraction that rounds up to 100 prints three digits, e.g. ".100".
-        return string.Format("{0:00}:{1:00}.{2:00}", minutes, seconds, Mathf.CeilToInt(mtseconds / 10f));
+        // A fraction that rounds up to 100 carries into the seconds: 0.9999997 s shows 00:01.00.
+        int hundredths = (minutes * 60 + seconds) * 100 + Mathf.CeilToInt(mtseconds / 10f);
+        return string.Format("{0:00}:{1:00}.{2:00}", hundredths / 6000, hundredths / 100 % 60, hundredths % 100);
     }
 }

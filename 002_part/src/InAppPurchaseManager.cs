@@ -22,6 +22,12 @@ public class InAppPurchaseManager : SingletonMonoBehaviour<InAppPurchaseManager>
 	private IExtensionProvider _storeExtensionProvider;
 	private Dictionary<string, Action<bool, string>> _callbacks;
 
+	private void Start()
+	{
+		// Placed in the main menu, the store initialises with the scene rather than at the first purchase.
+		GetInstance();
+	}
+
 	protected override void Initialise()
 	{
 		_settings = InAppPurchaseSettings.Instance;

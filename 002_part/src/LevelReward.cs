@@ -49,8 +49,8 @@ public class LevelReward
 
     /// <summary>
     /// The result comes from the last tier, in list order, whose time limit the time fits within.
-    /// With 2 tiers, meeting only the second tier's limit gives 2/2 = 1.0. Tiers are expected in
-    /// ascending time order; the result is 0 when no limit is met.
+    /// With 2 tiers, meeting the second tier's limit gives 2/2 = 1.0. Tiers are expected slowest
+    /// first, so a faster run reaches a later tier; the result is 0 when no limit is met.
     /// </summary>
     public float GetAchievementPercentageForTime(long timeInTicks)
     {

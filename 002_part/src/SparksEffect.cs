@@ -55,8 +55,7 @@ public class SparksEffect : MonoBehaviour
         //ohter components like the SuperMoto bike controller
         if (_bikeController == null)
         {
-            // The found controller goes into a local, so the field stays unassigned here.
-            BikeController bikeController = transform.root.GetComponentInChildren<BikeController>();
+            _bikeController = transform.root.GetComponentInChildren<BikeController>();
         }
 
         if (_particleSystem == null)

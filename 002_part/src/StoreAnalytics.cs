@@ -83,7 +83,7 @@ public class StoreAnalytics : SingletonMonoBehaviour<StoreAnalytics>
 
 		foreach (var currentSequence in _purchaseSequences)
 		{
-			if (currentSequence.Product.Cost != costData)
+			if (currentSequence.Product == null || currentSequence.Product.Cost != costData)
 			{
 				continue;
 			}
@@ -114,7 +114,7 @@ public class StoreAnalytics : SingletonMonoBehaviour<StoreAnalytics>
 				_purchaseSequences.Remove(currentSequence);
 			}
 
-			if (currentSequence.Product.Cost != costData)
+			if (currentSequence.Product == null || currentSequence.Product.Cost != costData)
 			{
 				continue;
 			}

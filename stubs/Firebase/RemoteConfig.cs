@@ -34,13 +34,12 @@ namespace Firebase.RemoteConfig
     }
 
     /// <summary>
-    /// The "server" is a JSON object file: `RemoteConfigFile`, else the environment variable
-    /// REMOTE_CONFIG_FILE (none: the server has no values). FetchAsync reads it, ActivateFetched
+    /// The "server" is a JSON object file: `RemoteConfigFile` (none: the server has no values). FetchAsync reads it, ActivateFetched
     /// makes the fetched values the active ones; GetValue answers active, else default values.
     /// </summary>
     public static class FirebaseRemoteConfig
     {
-        /// <summary>Host setting: path of the JSON object served as remote values (overrides the env var).</summary>
+        /// <summary>Host setting: path of the JSON object served as remote values.</summary>
         public static string RemoteConfigFile;
 
         static readonly Dictionary<string, string> _defaults = new Dictionary<string, string>();
@@ -67,7 +66,7 @@ namespace Firebase.RemoteConfig
         /// <summary>Reads the remote values now; the task is already complete (faulted when the file is unreadable).</summary>
         public static Task FetchAsync()
         {
-            var path = RemoteConfigFile ?? Environment.GetEnvironmentVariable("REMOTE_CONFIG_FILE");
+            var path = RemoteConfigFile;
             var fetched = new Dictionary<string, string>();
             if (!string.IsNullOrEmpty(path))
             {

@@ -160,7 +160,6 @@ namespace UnityEngine.Purchasing
         class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {
             readonly IStoreListener _listener;
-            bool _purchasing;
 
             public Store(IStoreListener listener, List<Product> products)
             {
@@ -173,19 +172,11 @@ namespace UnityEngine.Purchasing
             public void InitiatePurchase(Product product)
             {
                 if (product == null) throw new ArgumentNullException(nameof(product));
-                if (_purchasing)
-                {
-                    StoreStandIn.Print("purchase of " + product.definition.id + " refused: ExistingPurchasePending");
-                    StoreStandIn.Later(() => _listener.OnPurchaseFailed(product, PurchaseFailureReason.ExistingPurchasePending));
-                    return;
-                }
                 var pay = StoreStandIn.PayNextPurchase;
                 StoreStandIn.PayNextPurchase = false;
-                _purchasing = true;
                 StoreStandIn.Print("purchase of " + product.definition.id + " started");
                 StoreStandIn.Later(() =>
                 {
-                    _purchasing = false;
                     if (!pay)
                     {
                         StoreStandIn.Print("purchase of " + product.definition.id + " declined: PaymentDeclined");

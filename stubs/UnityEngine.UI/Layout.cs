@@ -82,7 +82,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class AspectRatioFitter : UIBehaviour, ILayoutSelfController
     {
-        public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+        public enum AspectMode { None, HeightControlsWidth }
         [SerializeField] AspectMode m_AspectMode;
         [SerializeField] float m_AspectRatio = 1;
         public AspectMode aspectMode { get => m_AspectMode; set { m_AspectMode = value; Fit(); } }
@@ -97,19 +97,7 @@ namespace UnityEngine.UI
         {
             if (!IsActive() || !(transform is RectTransform rt) || m_AspectRatio <= 0) return;
             var r = rt.rect;
-            switch (m_AspectMode)
-            {
-                case AspectMode.HeightControlsWidth: rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, r.height * m_AspectRatio); break;
-                case AspectMode.WidthControlsHeight: rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, r.width / m_AspectRatio); break;
-                case AspectMode.FitInParent:
-                case AspectMode.EnvelopeParent:
-                    var p = rt.ParentRect.size;
-                    var size = new Vector2(p.y * m_AspectRatio, p.y);
-                    if ((size.x > p.x) == (m_AspectMode == AspectMode.FitInParent)) size = new Vector2(p.x, p.x / m_AspectRatio);
-                    rt.anchorMin = Vector2.zero; rt.anchorMax = Vector2.one; rt.anchoredPosition = Vector2.zero;
-                    rt.sizeDelta = size - p;
-                    break;
-            }
+            if (m_AspectMode == AspectMode.HeightControlsWidth) rt.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, r.height * m_AspectRatio);
         }
     }
 

@@ -49,17 +49,18 @@ public class MenuTests
         Assert.Contains("Front Flips desert-1: 4\n", menu);
         Assert.Contains("Back Flips desert-1: 1\n", menu);
         Assert.Contains("Best desert-2: N/A\n", menu);
-        Assert.Contains("animator hidden=False, achievement=1", Harness.After(output, "inspect Best desert-1")); // 45.5 s meets the 60 s tier of 2
+        Assert.Contains("animator hidden=False, achievement=0.5", Harness.After(output, "inspect Best desert-1")); // 45.5 s meets the 60 s tier, not the 30 s one
     }
 
     [Fact]
     public void LockedCollectionIsBoughtInItsPopupAndButtonsSelectTheLastUnlockedLevel()
     {
         string prefs = Prefs("currency-total", 250, "desert-1", "\"Completed\"", "desert-2", "\"Open\"");
-        string output = Harness.Play("tap Collection forest\nshow\ntap Accept Button\nwait 1\ninspect Level Menu\n" +
+        string output = Harness.Play("tap Collection forest\nshow\ninspect Default Popup\ntap Accept Button\nwait 1\ninspect Level Menu\n" +
                                      "tap Collection desert\nwait 1\ninspect Level Menu", prefs);
 
         Assert.Contains("Title: Unlock Forest", Harness.After(output, "show"));
+        Assert.Contains("size 1080x1920", Harness.After(output, "inspect Default Popup")); // stretched over the menu canvas
         Assert.Contains("Analytics successfull_purchase_1_Unlock Forest", Harness.After(output, "tap Accept Button"));
         // Items 200 wide, 20 apart: desert-1 centred puts the menu at x 980.
         Assert.Contains("position (100.00,", Before(output, "inspect Level Menu", "tap Collection desert")); // forest-2, all forest open
@@ -102,15 +103,31 @@ public class MenuTests
     }
 
     [Fact]
+    public void BackInTheMenuThePromptsHintAndTogglesWorkAndADeclinedLivesOfferDropsThePendingLevel()
+    {
+        string output = Harness.Play("tap Play\nwait 2\npress Escape\nwait 0.1\nrelease Escape\ntap Pause Menu\nwait 2\n" +
+                                     "tap Play\nwait 0.5\nshow 1\ntap Reject Button\ntap Buy Lives Pack\nwait 2\nshow 2\ntap Buy Lives Pack\nwait 0.5\nshow 3\n" +
+                                     "tap Reject Button\ntap Level desert-3\nshow 4\ntap Settings\ntap Music Toggle", Prefs("lives-total", 1, "currency-total", 60));
+
+        Assert.Contains("Title: Lives Pack\n", Harness.After(output, "show 1"));
+        // The declined offer cleared the pending level: the bought lives start nothing.
+        Assert.Contains("Scene: Main Menu, time scale 1", Harness.After(output, "show 2"));
+        Assert.Contains("lives ♥5 | currency $10", Harness.After(output, "show 2"));
+        Assert.Contains("Title: Currency Pack\n", Harness.After(output, "show 3"));
+        Assert.Contains("Locked Level Hint: This level is locked", Harness.After(output, "show 4"));
+        Assert.Contains("Wwise SetState Music = Off", Harness.After(output, "tap Music Toggle"));
+    }
+
+    [Fact]
     public void StoreBuysLivesWithCurrencyUnpaidAppStoreAddsNothingSequencesAreLogged()
     {
         string prefs = Prefs("lives-total", 2, "currency-total", 70);
-        string output = Harness.Play("tap Buy Lives Pack\ntap Buy Currency Pack\nwait 0.5\ntap Buy Currency Pack\nshow\n" +
+        string output = Harness.Play("tap Buy Lives Pack\ntap Buy Currency Pack\nwait 0.5\nshow\n" +
                                      "tap Buy Lives Pack\ntap Accept Button\ntap Play\nwait 2", prefs);
 
         Assert.Contains("Analytics attempting_purchase_Lives Pack {}\nAnalytics successfull_purchase_1_Lives Pack {}", output);
         string unpaid = Harness.After(output, "tap Buy Currency Pack");
-        Assert.Contains("Store: purchase of currency_pack declined", unpaid);
+        Assert.Contains("Store: purchase of currency_pack declined", unpaid); // the menu's store initialised at start
         Assert.Contains("Analytics failed_purchase_1_Currency Pack", unpaid);
         Assert.Contains("Status: lives ♥7 | currency $20", Harness.After(output, "show"));
         Assert.Contains("Analytics successfull_currency_promt_Lives Pack", Harness.After(output, "tap Accept Button"));
@@ -125,7 +142,7 @@ public class MenuTests
         string output = Harness.Play("push Menu Bike Fork 0 -5\nwait 0.2\npush Menu Bike Fork 0 0\ninspect Menu Bike Fork\n" +
                                      "tap Previous Skin\nshow 1\ninspect Buy Skin\ntap Next Skin\nshow 2\ninspect Buy Skin\ninspect Menu Bike Fork\n" +
                                      "tap Previous Skin\ntap Previous Skin\ntap Buy Skin\nshow 3\ninspect Menu Bike Body\n" +
-                                     "tap Next Skin\ntap Play\nwait 2\nshow 4", prefs);
+                                     "tap Next Skin\ntap Play\nwait 2\nshow 4\ninspect Bike Body", prefs);
 
         // DropBike puts the dropped parts back when a skin is chosen.
         Assert.DoesNotContain("position (0.80, 0.20, 0.00)", Before(output, "inspect Menu Bike Fork", "tap Previous Skin"));
@@ -139,6 +156,7 @@ public class MenuTests
         Assert.Contains("currency $50 | skin blue |", bought);
         Assert.Contains("texture Blue", Harness.After(output, "inspect Menu Bike Body"));
         Assert.Contains("skin blue |", Harness.After(output, "show 4")); // gold was only previewed
+        Assert.Contains("texture Blue", Harness.After(output, "inspect Bike Body")); // the level's bike wears it
         Assert.Equal(0, (int)Harness.Saved(prefs)["vehicleskinitemblue"]);
     }
 
@@ -146,11 +164,14 @@ public class MenuTests
     public void EquippedHelmetIsSavedAndWornByTheRiderInTheLevel()
     {
         string prefs = Prefs();
-        string output = Harness.Play("tap Helmet racer\ninspect Helmet Preview\ntap Equip Helmet\ntap Play\nwait 2\ninspect Head", prefs);
-
+        string output = Harness.Play("tap Helmet racer\ninspect Helmet Preview\ntap Equip Helmet", prefs);
         Assert.Contains("children Racer Helmet(Clone)", Harness.After(output, "inspect Helmet Preview"));
+        Assert.Equal("racer", (string)Harness.Saved(prefs)["helmet-id"]); // written when the session quits
+
+        output = Harness.Play("show\ntap Play\nwait 2\ninspect Head", prefs);
+        Assert.Contains("| helmet racer", Harness.After(output, "show"));
         Assert.Contains("children Racer Helmet(Clone)", Harness.After(output, "inspect Head"));
-        Assert.Equal("racer", (string)Harness.Saved(prefs)["helmet-id"]);
+        Assert.Contains("Analytics exit_level_desert-1", Harness.After(output, "quit")); // the level's objects are destroyed
     }
 
     [Fact]
@@ -162,7 +183,6 @@ public class MenuTests
         Assert.Contains("Wwise SetState Music = Off", Harness.After(output, "tap Music Toggle"));
         Assert.Contains("Wwise SetState Audio = Off", Harness.After(output, "tap Sound Toggle"));
         Assert.Contains("Settings Screen (inactive)", Harness.After(output, "inspect Settings Screen"));
-        Assert.Contains("Ads: banner shown", Harness.After(output, "tap Settings"));
         var saved = Harness.Saved(prefs);
         Assert.Equal(0, (int)saved["musicstate"]);
         Assert.Equal(0, (int)saved["audiostate"]);

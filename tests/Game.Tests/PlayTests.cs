@@ -223,11 +223,13 @@ public class PlayTests
     [Fact]
     public void ASlowerReplayOfACompletedLevelShowsTheSavedBestAndNoFirstPlayBonus()
     {
-        string output = Harness.Play(Start + Ride + "show", Harness.Prefs(new JObject
+        // 60 frames from the first throttle: 0.9999997 s, whose hundredths round up into the seconds.
+        string output = Harness.Play(Start + "press Throttle\nwait 0.9833\n" + Ride.Substring(Throttle.Length) + "show", Harness.Prefs(new JObject
         {
             ["desert-1"] = "\"Completed\"", ["desert-2"] = "\"Open\"", ["desert-1-checkpoint-times"] = Best(0.3f, 0.4f, 0.4f, 0.5f),
         }));
 
+        Assert.Contains("Current Time: Time 00:01.00", After(output, "show"));
         Assert.Contains("Best Time: Best 00:00.50", After(output, "show"));
         Assert.Contains("Reward: Earned 50$\n", After(output, "show"));
     }

@@ -220,16 +220,15 @@ public class RuleTests
     [Fact]
     public void AchievementTiersPickTheLastTierMetAndPayItsReward()
     {
-        var reward = new LevelReward("desert-1", 2);
-        var tiers = Harness.Get<List<LevelReward.Achievement>>(reward, "_achievements");
-        With(tiers[0], "TimeInTicks", 300000000L, "CurrencyEarned", 30);
-        With(tiers[1], "TimeInTicks", 600000000L, "CurrencyEarned", 50);
+        Harness.Boot();
+        LevelReward reward = LevelRewardsSettings.Instance.LevelAchievements["desert-1"]; // the shipped tiers: 60 s, then 30 s
 
-        Assert.Equal(1f, reward.GetAchievementPercentageForTime(450000000L));
+        Assert.Equal(0.5f, reward.GetAchievementPercentageForTime(450000000L));
+        Assert.Equal(30, reward.GetRewardForAchievement(0.5f));
+        Assert.Equal(1f, reward.GetAchievementPercentageForTime(20000000L)); // a faster run: the later, larger reward
         Assert.Equal(50, reward.GetRewardForAchievement(1f));
         Assert.Equal(0f, reward.GetAchievementPercentageForTime(700000000L));
         Assert.Equal(reward.DefaultCurrencyEarned, reward.GetRewardForAchievement(0f));
-        Assert.Equal(30, reward.GetRewardForAchievement(0.5f));
     }
 
     [Fact]

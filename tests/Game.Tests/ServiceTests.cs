@@ -50,13 +50,15 @@ public class ServiceTests
     public void InHouseBannerShowsTheServedTextureAndOpensItsTarget()
     {
         string output = Harness.Play(string.Join("\n", "tap Play", "wait 2", "press Throttle", "release Throttle",
-            "trigger Rock | Body", "wait 0.5", "inspect In House Banner", "tap In House Banner"),
+            "trigger Rock | Body", "wait 0.5", "inspect In House Banner", "tap In House Banner", "press Restart", "release Restart", "wait 0.5",
+            "press Throttle", "wait 0.1", "inspect Banner/In House Banner"),
             options: "--serve Assets/Server --remote-config " + Config("{\"enable_in_house_ads\": true}"));
 
         Assert.DoesNotContain("Ads: banner shown", output);
         Assert.Contains("In House Banner (active)", output);
         Assert.Contains("texture 320x50.png", Harness.After(output, "inspect In House Banner"));
         Assert.Contains("OpenURL https://studio.example/other-game", Harness.After(output, "tap In House Banner"));
+        Assert.Contains("In House Banner (inactive)", Harness.After(output, "inspect Banner/In House Banner")); // hidden by the first input
     }
 
     [Fact]
@@ -85,6 +87,7 @@ public class ServiceTests
             "attempting_purchase_Lives Pack", "successfull_purchase_1_Lives Pack",
             "attempting_purchase_Currency Pack", "failed_purchase_1_Currency Pack",
             "play_level_desert-1", "completed_level_desert-1", "replay_level_desert-1", "play_level_desert-1", "goto_menu_level_desert-1",
+            "exit_level_desert-1", // when the game quits
         }, events);
     }
 
@@ -221,12 +224,20 @@ public class ServiceTests
         store.LogPurchaseExtraCurrencyPrompt(false);
         store.LogNewPurchase("red");
         store.LogPurchaseCurrencyCostResult("red", 0, true);
+        // A sequence started by name (the open blue one) has no product: a cost's result passes it by.
+        var currencyPack = Resources.Load<BaseProductData>("Store/Currency Pack");
+        var lives = Resources.Load<BaseProductData>("Store/Lives Pack");
+        store.LogNewPurchase(currencyPack);
+        store.LogPurchaseCostResult(currencyPack.Cost, "in_app_purchase", false, "unpaid");
+        store.LogNewPurchase(lives);
+        store.LogPurchaseCurrencyCostResult(lives.Cost, 50, true);
 
         Assert.Equal(new[]
         {
             "attempting_purchase_blue", "failed_purchase_3_blue", "attempting_purchase_blue",
             "attempting_purchase_gold", "successfull_currency_promt_gold", "rejected_currency_promt_gold", "failed_purchase_1_gold",
             "attempting_purchase_red", "successfull_purchase_1_red",
+            "attempting_purchase_Currency Pack", "failed_purchase_1_Currency Pack", "attempting_purchase_Lives Pack", "successfull_purchase_1_Lives Pack",
         }, Analytics.Events.Select(e => e.Name));
     }
 

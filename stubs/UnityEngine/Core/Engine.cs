@@ -89,6 +89,16 @@ namespace UnityEngine
             while (Time._unscaled < end) Frame();
         }
 
+        /// <summary>
+        /// The game quits, as the engine does: every object gets OnDisable and OnDestroy (the scenes' objects before those kept
+        /// across scenes, the last made first), then PlayerPrefs are written.
+        /// </summary>
+        public static void Quit()
+        {
+            foreach (var go in Objects.Where(g => g._transform._parent == null).Reverse().OrderBy(g => g._scene == DdolScene).ToArray()) DestroyNow(go);
+            PlayerPrefs.Save();
+        }
+
         /// <summary>First live scene object (active or not) with that name, or by path "A/B/C".</summary>
         public static GameObject Find(string name)
         {
@@ -376,7 +386,7 @@ namespace UnityEngine
 
         static GameObject CopyTree(GameObject src, Dictionary<object, Object> map)
         {
-            var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, _active = src._active };
+            var go = new GameObject(src.name) { tag = src.tag, _active = src._active };
             map[src] = go;
             foreach (var c in src._comps)
             {

@@ -33,7 +33,6 @@ namespace UnityEngine
         public Transform transform => _transform;
         public string tag { get; set; } = "Untagged";
         public bool CompareTag(string t) => tag == t;
-        public int layer { get; set; }
         public Scene scene => new Scene(_transform.root.gameObject._scene);
         public bool activeSelf => _active;
         public bool activeInHierarchy => _active && (_transform._parent == null || _transform._parent._go.activeInHierarchy);

@@ -16,7 +16,6 @@ namespace UnityEngine
         internal bool Dead => _destroyed || _boot != Engine.BootId;
         public virtual string name { get => _name; set => _name = value ?? ""; }
         public HideFlags hideFlags { get; set; }
-        public int GetInstanceID() => _id;
         public override string ToString() => Dead ? "null" : name + " (" + GetType().FullName + ")";
         public override bool Equals(object o) => o is Object b ? this == b : o == null && Dead;
         public override int GetHashCode() => _id;

@@ -207,7 +207,6 @@ namespace UnityEngine
             var go = new GameObject((string)j["name"] ?? name);
             go._active = (bool?)j["active"] ?? true;
             if (j["tag"] != null) go.tag = (string)j["tag"];
-            if (j["layer"] != null) go.layer = (int)j["layer"];
             var used = new HashSet<Component>();
             foreach (JObject cj in (JArray)j["components"] ?? new JArray())
             {
@@ -246,6 +245,13 @@ namespace UnityEngine
             if (v == null || v.Type == JTokenType.Null) return ft.IsValueType ? Activator.CreateInstance(ft) : null;
             if (typeof(Object).IsAssignableFrom(ft)) return ReadRef(v, ft, ctx);
             if (ft.IsEnum) return v.Type == JTokenType.String ? Enum.Parse(ft, (string)v, true) : Enum.ToObject(ft, (long)v);
+            if (IsEvent(ft) && v is JArray calls)
+            {
+                // The listeners the editor saved: [{"target": "#path", "type": component type, "method": name}].
+                var ev = (UnityEventBase)Activator.CreateInstance(ft, true);
+                foreach (var c in calls) ev.AddPersistentListener(ReadRef(c["target"], FindType((string)c["type"]) ?? typeof(GameObject), ctx), (string)c["method"]);
+                return ev;
+            }
             if (ft.IsArray && v is JArray ja)
             {
                 var et = ft.GetElementType();

@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(int handle) { _handle = handle; }
         SceneManager.Loaded Info => SceneManager.Info(_handle);
         public string name => _handle == Engine.DdolScene ? "DontDestroyOnLoad" : Info?.Name;
-        public bool isLoaded => _handle == Engine.DdolScene || Info != null;
         public static bool operator ==(Scene a, Scene b) => a._handle == b._handle;
         public static bool operator !=(Scene a, Scene b) => a._handle != b._handle;
         public override bool Equals(object o) => o is Scene s && s._handle == _handle;

@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    /// <summary>A real HTTP GET (HttpClient, so http_proxy applies; file:// URLs read the file), started by Send.
+    /// <summary>A real HTTP GET (HttpClient, so http_proxy applies), started by Send.
     /// It completes at the start of the first frame after Send: that frame waits for the transfer to end,
     /// so runs are repeatable. `error` is set for network failures and HTTP status 400 and up.</summary>
     public class UnityWebRequest : IDisposable
@@ -44,8 +44,6 @@ namespace UnityEngine.Networking
             try
             {
                 var uri = new Uri(url);
-                if (uri.IsFile)
-                    return File.Exists(uri.LocalPath) ? (File.ReadAllBytes(uri.LocalPath), null) : (null, "Cannot open file " + uri.LocalPath);
                 // http_proxy is read at each request, so a server started later still receives it.
                 // Nothing but this machine is reached: through a proxy on it, or to a loopback host.
                 string proxy = Environment.GetEnvironmentVariable("http_proxy");
