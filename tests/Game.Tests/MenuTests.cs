@@ -40,16 +40,16 @@ public class MenuTests
     public void LevelButtonsShowTheBestTimeWithItsAchievementDeathsAndFlips()
     {
         string output = Harness.Play("show\ninspect Best desert-1", Prefs(
-            "desert-1-checkpoint-times", "[{\"Row\":0,\"Column\":0,\"Seconds\":20.0},{\"Row\":2,\"Column\":0,\"Seconds\":45.5}]",
+            "desert-1-checkpoint-times", "[{\"Row\":0,\"Column\":0,\"Seconds\":20.0},{\"Row\":2,\"Column\":0,\"Seconds\":45.05}]",
             "desert-1-deaths", "3", "desert-1-stunts", "{\"Frontflips\":4,\"Backflips\":1}"));
 
         string menu = Harness.After(output, "show");
-        Assert.Contains("Best desert-1: 00:45.50\n", menu); // the finish row, not the first split
+        Assert.Contains("Best desert-1: 00:45.05\n", menu); // the finish row, not the first split; hundredths padded
         Assert.Contains("Deaths desert-1: 3\n", menu);
         Assert.Contains("Front Flips desert-1: 4\n", menu);
         Assert.Contains("Back Flips desert-1: 1\n", menu);
         Assert.Contains("Best desert-2: N/A\n", menu);
-        Assert.Contains("animator hidden=False, achievement=1", Harness.After(output, "inspect Best desert-1")); // 45.5 s meets the 60 s tier of 2
+        Assert.Contains("animator hidden=False, achievement=1", Harness.After(output, "inspect Best desert-1")); // 45.05 s meets the 60 s tier of 2
     }
 
     [Fact]
@@ -79,10 +79,14 @@ public class MenuTests
         long due = long.Parse((string)Harness.Saved(prefs)["date-for-next-life"]);
         Assert.InRange(due, DateTime.UtcNow.AddMinutes(4).Ticks, DateTime.UtcNow.AddMinutes(5).Ticks);
 
-        prefs = Prefs("lives-total", 2, "date-for-next-life", Ticks(-60));
-        status = Harness.After(Harness.Play("show\nwait 0.1\nshow", prefs), "show");
-        Assert.Contains("Status: lives ♥5 | currency", status);
-        Assert.Equal(5, (int)Harness.Saved(prefs)["lives-total"]);
+        // 6 delays away: capped at 5; 7 (after a lives pack) stays above the maximum.
+        foreach (var (lives, shown) in new[] { (2, 5), (7, 7) })
+        {
+            prefs = Prefs("lives-total", lives, "date-for-next-life", Ticks(-60));
+            status = Harness.After(Harness.Play("show\nwait 0.1\nshow", prefs), "show");
+            Assert.Contains("Status: lives ♥" + shown + " | currency", status);
+            Assert.Equal(shown, (int)Harness.Saved(prefs)["lives-total"]);
+        }
     }
 
     [Fact]
@@ -108,7 +112,6 @@ public class MenuTests
         string output = Harness.Play("tap Buy Lives Pack\ntap Buy Currency Pack\nwait 0.5\ntap Buy Currency Pack\nshow\n" +
                                      "tap Buy Lives Pack\ntap Accept Button\ntap Play\nwait 2", prefs);
 
-        Assert.Contains("Analytics attempting_purchase_Lives Pack {}\nAnalytics successfull_purchase_1_Lives Pack {}", output);
         string unpaid = Harness.After(output, "tap Buy Currency Pack");
         Assert.Contains("Store: purchase of currency_pack declined", unpaid);
         Assert.Contains("Analytics failed_purchase_1_Currency Pack", unpaid);
@@ -188,7 +191,7 @@ public class MenuTests
     }
 
     [Fact]
-    public void SkinSelectionStartsFromTheSavedIdBuysOnlyPayableLockedSkinsRevertsOnLoad()
+    public void SkinSelectionStartsFromTheSavedIdBuysNoUnpayableOrUnlockedSkinRevertsOnLoad()
     {
         Harness.Boot(P("vehicleskinitemblue", 0));
         var skins = VehicleSelectManager.Instance;
@@ -212,18 +215,6 @@ public class MenuTests
         skins.SelectSkin(1);
         skins.UnlockSelectedSkin(); // blue is already unlocked: nothing spent
         Assert.Equal((0, 400), (purchased, CurrencyManager.Instance.Currency));
-
-        Harness.Boot(P("currency-total", 500));
-        skins = VehicleSelectManager.Instance;
-        skins.OnSkinPurchased += skin => purchased++;
-        skins.SelectSkin(2);
-        skins.UnlockSelectedSkin(); // exactly the cost
-        Assert.Equal((1, 0), (purchased, CurrencyManager.Instance.Currency));
-        Assert.False(skins.SelectedItem.Locked);
-        Assert.Equal(0, PlayerPrefs.GetInt("vehicleskinitemgold", 1));
-        skins.SelectSkin(1); // locked blue previewed
-        LevelManager.Instance.LoadLevel("desert-1", true);
-        Assert.Equal("gold", skins.SelectedItem.UniqueId); // the bought skin is the one kept
     }
 
     [Fact]

@@ -66,45 +66,42 @@ public class PlayTests
         Assert.Contains("lives ♥0 ", shown[1]);
         Assert.DoesNotContain("Scene: Desert", Before(output, "tap Accept Button"));
         Assert.Contains("Scene: Desert 1", output);
-        Assert.Equal(50, (int)Harness.Saved(prefs)["currency-total"]);
-        Assert.Equal(4, (int)Harness.Saved(prefs)["lives-total"]); // 5 bought, 1 charged
+        JObject saved = Harness.Saved(prefs);
+        Assert.Equal(50, (int)saved["currency-total"]);
+        Assert.Equal(4, (int)saved["lives-total"]); // 5 bought, 1 charged
+        Assert.Equal("desert-1", (string)saved["lastPlayedLevelId"]); // recorded by the pending level's start
     }
 
     [Fact]
-    public void ThrottleStartsTimerEngineAndWheelLeanTurnsTheBodyJumpNeedsAGroundedRearWheel()
+    public void FirstThrottleStartsTimerAndEngineThenBrakeLeanAndJumpDriveTheBikeAHeldJumpHopsOnce()
     {
-        string output = Harness.Play(Start + "press Throttle\nwait 0.5\nrelease Throttle\ninspect Rear Wheel\ninspect Engine Sound\nshow\nwait 0.5\n" +
+        string output = Harness.Play(Start + "press Lean Back\nwait 0.3\nrelease Lean Back\nwait 0.5\ninspect Bike Body\n" +
+                                     "press Throttle\nwait 0.5\nrelease Throttle\ninspect Rear Wheel\ninspect Engine Sound\nshow\n" +
+                                     "press Brake\nwait 1\ninspect Rear Wheel\nrelease Brake\nwait 0.5\n" +
                                      "press Lean Back\nwait 0.3\nrelease Lean Back\nwait 0.5\ninspect Bike Body\n" +
                                      "press Lean Forward\nwait 0.6\nrelease Lean Forward\nwait 0.5\ninspect Bike Body\n" +
-                                     "press Jump\nwait 0.1\nrelease Jump\ninspect Bike Body\n" +
-                                     "collide Rear Wheel | Ground\npress Jump\nwait 0.1\nrelease Jump\ninspect Bike Body\npush Bike Body 10 0\nwait 0.1\ninspect Sparks");
+                                     "collide Front Wheel | Ground\npress Jump\nwait 0.1\nrelease Jump\ninspect Bike Body\n" +
+                                     "collide Rear Wheel | Ground\npress Jump\nwait 0.1\ninspect Bike Body\nwait 0.4\ninspect Bike Body\n" +
+                                     "separate Rear Wheel | Ground\nwait 1.5\ninspect Bike Body\nrelease Jump\npush Bike Body 10 0\nwait 0.1\ninspect Sparks");
 
-        Assert.Contains("Wwise PostEvent Engine_Running on Engine Sound", All(output, "wait 0.5")[0]);
-        Assert.True(Vec(After(output, "inspect Rear Wheel"), "angular velocity")[2] < 0f);
+        string[] body = All(output, "inspect Bike Body"), wheel = All(output, "inspect Rear Wheel");
+        // Before the first throttle a lean is ignored; the throttle starts the engine once.
+        Assert.Equal(0f, Vec(body[0], "angular velocity")[2]);
+        Assert.DoesNotContain("Engine_Running", Before(output, "press Throttle"));
+        Assert.Single(Regex.Matches(output, "Wwise PostEvent Engine_Running on Engine Sound"));
+        Assert.True(Vec(wheel[0], "angular velocity")[2] < 0f);
         Assert.True(Timer(After(output, "show")) > 0.4f);
-        string[] body = All(output, "inspect Bike Body");
-        float back = Vec(body[0], "angular velocity")[2];
-        Assert.True(back > 0f && Vec(body[1], "angular velocity")[2] < back);
-        Assert.Equal(0f, Vec(body[2], "velocity")[1]);
-        Assert.True(Vec(body[3], "velocity")[1] > 0f);
+        Assert.True(Math.Abs(Vec(wheel[1], "angular velocity")[2]) < Math.Abs(Vec(wheel[0], "angular velocity")[2]) / 10f);
+        float back = Vec(body[1], "angular velocity")[2];
+        Assert.True(back > 0f && Vec(body[2], "angular velocity")[2] < back);
+        // A jump needs the rear wheel grounded; held, it hops once (still grounded, then in the air).
+        Assert.Equal(0f, Vec(body[3], "velocity")[1]);
+        Assert.True(Vec(body[4], "velocity")[1] > 0f);
+        Assert.Equal(Vec(body[4], "velocity")[1], Vec(body[5], "velocity")[1]);
+        Assert.Equal(Vec(body[4], "velocity")[1], Vec(body[6], "velocity")[1]);
         // RPM follows the acceleration time from the 1000 idle; sparks follow the speed (rate 2 per unit).
         Assert.True(float.Parse(Regex.Match(After(output, "inspect Engine Sound"), @"RPM on Engine Sound = (\d+)").Groups[1].Value) > 1000f);
         Assert.Contains("emission on rate 20", After(output, "inspect Sparks"));
-    }
-
-    [Fact]
-    public void InputsBeforeTheFirstThrottleAreIgnoredBrakeSlowsTheWheelAHeldJumpHopsOnce()
-    {
-        string output = Harness.Play(Start + "press Lean Back\nwait 0.3\nrelease Lean Back\nwait 0.5\ninspect Bike Body\n" +
-                                     "press Throttle\nwait 0.5\nrelease Throttle\ninspect Rear Wheel\npress Brake\nwait 1\ninspect Rear Wheel\n" +
-                                     "release Brake\nwait 0.5\ncollide Rear Wheel | Ground\npress Jump\nwait 0.1\ninspect Bike Body\nwait 0.4\ninspect Bike Body");
-
-        string[] body = All(output, "inspect Bike Body"), wheel = All(output, "inspect Rear Wheel");
-        Assert.Equal(0f, Vec(body[0], "angular velocity")[2]);
-        Assert.DoesNotContain("Engine_Running", Before(output, "press Throttle"));
-        Assert.True(Math.Abs(Vec(wheel[1], "angular velocity")[2]) < Math.Abs(Vec(wheel[0], "angular velocity")[2]) / 10f);
-        Assert.True(Vec(body[1], "velocity")[1] > 0f);
-        Assert.Equal(Vec(body[1], "velocity")[1], Vec(body[2], "velocity")[1]);
     }
 
     [Fact]
@@ -128,43 +125,41 @@ public class PlayTests
     }
 
     [Fact]
-    public void AnEqualSplitShowsWhiteAndASlowerRunIsNotSavedAsTheBest()
+    public void AnEqualSplitShowsWhiteAFasterRunIsSavedWholeAndASlowerOneIsNot()
     {
         string prefs = Harness.Prefs();
         string output = Harness.Play(Start + Ride + "tap Replay\nwait 2\n" + Ride + "inspect Checkpoint Delta\nshow\n" +
+                                     "tap Replay\nwait 2\npress Throttle\nwait 0.5\ntrigger Checkpoint 2b | Body\ntrigger Finish | Body\nwait 0.5\n" +
                                      "tap Replay\nwait 2\npress Throttle\nwait 2\n" + Ride, prefs);
 
         Assert.Contains("Checkpoint Delta: +0.00s", After(output, "show"));
         Assert.Contains("RGBA(1.000, 1.000, 1.000", After(output, "inspect Checkpoint Delta"));
-        Assert.True((float)Splits(prefs)[0]["Seconds"] < 2f);
+        Assert.Contains("No delta to calculate.", After(output, "trigger Checkpoint 2b | Body")); // not in the best run
+        // The best run is the fast one through 2b alone, with no split at checkpoint 1.
+        JArray splits = Splits(prefs);
+        Assert.Equal(new[] { 1, 2 }, splits.Select(s => (int)s["Row"]));
+        Assert.True((float)splits[1]["Seconds"] < 1f);
     }
 
     [Fact]
-    public void BodyHitCrashesPausesTimerCountsADeathSavedOnSceneChangeRagdollsUnlessNoRagdoll()
+    public void BodyHitCrashesOncePausesTimerCountsADeathSavedOnSceneChangeRagdollsUnlessNoRagdoll()
     {
         string prefs = Harness.Prefs();
-        string output = Harness.Play(Start + Throttle + "trigger Rock | Body\nshow\nwait 0.5\nshow\ntap Crash Restart\nwait 0.5\n" +
-                                     "trigger Spikes | Body\nshow\ntap Crash Restart\nwait 0.5\n" + Escape + "tap Pause Menu\nwait 2", prefs);
+        string output = Harness.Play(Start + Throttle + "trigger Rock | Body\ntrigger Rock | Body\nshow\nwait 0.5\nshow\ntap Crash Restart\nwait 0.5\n" +
+                                     "trigger Spikes | Body\nshow\ntap Crash Restart\nwait 0.5\n" + Escape + "tap Pause Menu\nwait 2\n" +
+                                     Start + Ride + "trigger Spikes | Body\nwait 0.5\nshow", prefs);
 
         string[] shown = All(output, "show");
-        Assert.Contains("Ragdoll enabled on", After(output, "trigger Rock | Body"));
         Assert.Contains("screen Crash Screen", shown[0]);
-        Assert.Contains("Death Count: 1", shown[0]);
+        Assert.Contains("Death Count: 1", shown[0]); // the second hit while crashed counts none
         Assert.Equal(Timer(shown[0]), Timer(shown[1]));
-        Assert.DoesNotContain("Ragdoll", After(output, "trigger Spikes | Body"));
         Assert.Contains("Death Count: 2", shown[2]);
+        Assert.Contains("Ragdoll enabled on", Before(output, "show"));
+        Assert.Single(Regex.Matches(output, "Ragdoll enabled")); // the first Rock hit only; Spikes are NoRagdoll
         Assert.Equal("2", (string)Harness.Saved(prefs)["desert-1-deaths"]);
-    }
-
-    [Fact]
-    public void ASecondHitWhileCrashedCountsNoDeathAndAHitAfterTheFinishKeepsTheGameOverScreen()
-    {
-        string output = Harness.Play(Start + Throttle + "trigger Rock | Body\ntrigger Rock | Body\nshow\ntap Crash Restart\nwait 0.5\n" + Ride +
-                                     "trigger Spikes | Body\nwait 0.5\nshow");
-
-        Assert.Contains("Death Count: 1", All(output, "show")[0]);
-        Assert.Contains("screen Game Over Screen", After(output, "show"));
-        Assert.DoesNotContain("screen Crash Screen", After(output, "show"));
+        // A hit after the finish keeps the game-over screen.
+        Assert.Contains("screen Game Over Screen", shown[3]);
+        Assert.DoesNotContain("screen Crash Screen", shown[3]);
     }
 
     [Fact]

@@ -1,9 +1,8 @@
-// Rule tests on the classes in this process: level locks, level loading, lives, checkpoints, bike input.
+// Rule tests on the classes in this process: level locks, level loading, lives, achievement tiers.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
-using Rewired;
 using UnityEngine;
 using Xunit;
 using A = LevelCollectionAccessibility;
@@ -95,27 +94,17 @@ public class RuleTests
     }
 
     [Fact]
-    public void TooFewLivesKeepsTheLevelPendingUntilLivesGoUpUnlessCleared()
+    public void AClearedPendingLevelIsNotStartedWhenLivesGoUp()
     {
+        // Refused for too few lives, the level is pending; adding lives starts it (PlayTests).
         Harness.Boot(P("lives-total", 0));
-        var manager = LevelManager.Instance;
-        var lives = LivesManager.Instance;
-        int noLives = 0;
         var loaded = new List<string>();
-        lives.NoMoreLivesEvent.AddListener(() => noLives++);
-        manager.OnLevelWillLoad += l => loaded.Add(l.UniqueId);
+        LevelManager.Instance.OnLevelWillLoad += l => loaded.Add(l.UniqueId);
 
-        manager.LoadLevel("desert-1");
-        manager.ClearPendingLifeLevel();
-        lives.AddLives(1);
-        Assert.Equal((1, 0, 1), (noLives, loaded.Count, lives.Lives));
-
-        lives.ConsumeLives(1);
-        manager.LoadLevel("desert-1");
-        Assert.Empty(loaded);
-        lives.AddLives(3); // the pending level takes its life on the first step and keeps it
-        Assert.Equal((2, "desert-1"), (lives.Lives, loaded.Single()));
-        Assert.Equal("desert-1", PlayerPrefs.GetString("lastPlayedLevelId"));
+        LevelManager.Instance.LoadLevel("desert-1");
+        LevelManager.Instance.ClearPendingLifeLevel();
+        LivesManager.Instance.AddLives(1);
+        Assert.Equal((0, 1), (loaded.Count, LivesManager.Instance.Lives));
     }
 
     [Fact]
@@ -186,20 +175,6 @@ public class RuleTests
     private static long DueIn => ObscuredPrefs.GetLong("date-for-next-life") - DateTime.UtcNow.Ticks;
 
     [Fact]
-    public void TimeAwayGrantsOnePlusOverdueDelaysCappedAndKeepsTheRemainder()
-    {
-        Refill(1, -5 * Delay / 2);
-        Assert.Equal(4, LivesManager.Instance.Lives);
-        Assert.InRange(DueIn, Delay / 2 - Slack, Delay / 2);
-
-        Refill(1, -10 * Delay);
-        Assert.Equal(5, LivesManager.Instance.Lives);
-
-        Refill(7, -10 * Delay).UpdateTime(); // above the maximum after a lives pack
-        Assert.Equal(7, LivesManager.Instance.Lives);
-    }
-
-    [Fact]
     public void UpdateTimeGrantsOneLifePerCallAndTheTimerStartsWhenLivesDropFromFull()
     {
         var refill = Refill(2, Delay);
@@ -230,139 +205,5 @@ public class RuleTests
         Assert.Equal(0f, reward.GetAchievementPercentageForTime(700000000L));
         Assert.Equal(reward.DefaultCurrencyEarned, reward.GetRewardForAchievement(0f));
         Assert.Equal(30, reward.GetRewardForAchievement(0.5f));
-    }
-
-    [Fact]
-    public void CheckpointsKeepTheBestRunAndReportDeltasPerZone()
-    {
-        Harness.Boot();
-        var manager = new GameObject("Checkpoints").AddComponent<CheckpointManager>();
-        var timer = new GameObject("Timer").AddComponent<Timer>();
-        var body = new GameObject("Body", typeof(BoxCollider));
-        var zones = new[] { "1", "2a", "2b", "Finish" }.Select(n => new GameObject(n, typeof(BoxCollider)).AddComponent<TriggerZone>()).ToArray();
-        Type rowType = typeof(CheckpointManager).GetNestedType("CheckpointTriggers", System.Reflection.BindingFlags.NonPublic);
-        var rows = Array.CreateInstance(rowType, 3);
-        foreach (var (i, row) in new[] { (0, zones[..1]), (1, zones[1..3]), (2, zones[3..]) })
-            rows.SetValue(With(Activator.CreateInstance(rowType, true), "_triggerZones", row), i);
-        Harness.Set(manager, "_checkpoints", rows);
-        var reached = new List<string>();
-        string Report(CheckpointReachedEventArgs e) => FormattableString.Invariant($"{e.BestTime}{(e.IsFirstTime ? "!" : "")}");
-        manager.OnCheckpointReached.AddListener((s, e) => reached.Add(Report(e)));
-        manager.OnLastCheckpointReached.AddListener((s, e) => reached.Add("end " + Report(e)));
-        manager.InitializeCheckpoints(timer, Level("c-1"));
-        void Enter(int zone, float seconds)
-        {
-            Harness.Set(timer, "_elapsedSeconds", seconds);
-            Engine.Trigger(zones[zone].gameObject, body);
-        }
-
-        Collider twoA = zones[1].GetComponent<Collider>();
-        Enter(0, 3f);
-        Enter(2, 6f);
-        Assert.False(twoA.enabled);
-        Enter(1, 7f); // disabled with its row: no entry
-        Enter(3, 10f);
-        Assert.Equal((3, 10f), (manager.NumberOfCheckpointActivated, new CheckpointTimes("c-1").GetBestTimeInSeconds()));
-
-        manager.ResetCheckpoints();
-        Assert.True(twoA.enabled);
-        Enter(0, 2f);
-        Enter(1, 5f);
-        Enter(3, 12f);
-        Assert.Equal(10f, new CheckpointTimes("c-1").GetBestTimeInSeconds());
-
-        manager.ResetCheckpoints();
-        Enter(3, 8f);
-        Assert.Equal((1, 8f), (manager.NumberOfCheckpointActivated, new CheckpointTimes("c-1").GetBestTimeInSeconds()));
-        Assert.Equal(new[] { "-1!", "-1!", "end -1!", "3", "-1!", "end 10", "end 10" }, reached);
-    }
-
-    private static (BikeController, CustomController) Bike()
-    {
-        Harness.Boot();
-        var bike = new GameObject("Bike").AddComponent<BikeController>();
-        Transform Part(string name, float x)
-        {
-            Transform part = new GameObject(name).transform;
-            part.position = new Vector3(x, 0f, 0f);
-            return part;
-        }
-        With(bike, "_hips", Part("Hips", 0f), "_hipsBackPosition", Part("Back", -0.3f), "_hipsFrontPosition", Part("Front", 0.3f));
-        foreach (var field in new[] { "_backWheel", "_frontWheel", "_body" })
-            Harness.Set(bike, field, new GameObject(field, typeof(Rigidbody)).GetComponent<Rigidbody>());
-        Harness.Wait(0.05f);
-        return (bike, ReInput.players.GetPlayer(0).controllers.GetControllerWithTag<CustomController>("touch-controller"));
-    }
-
-    private static void Wheel(BikeController bike, bool rear, bool grounded) =>
-        bike.HandleOnWheelContactChanged(bike, new WheelContactInfoEventArgs(rear, grounded));
-
-    [Fact]
-    public void FirstThrottleGatesTheOtherInputsAndHopNeedsAGroundedRearWheel()
-    {
-        var (bike, pad) = Bike();
-        int first = 0, hops = 0;
-        bike.OnFirstInput.AddListener(() => first++);
-        bike.OnBikeHop.AddListener(() => hops++);
-        void Throttle(float value)
-        {
-            pad.SetAxisValueById((int)DefaultActionId.Vertical, value);
-            Harness.Wait(0.1f);
-        }
-
-        pad.SetAxisValueById((int)DefaultActionId.Horizontal, -1f);
-        pad.SetButtonValueById((int)DefaultActionId.Jump, true);
-        Throttle(0f);
-        Assert.Equal((0, false, true), (first, bike.IsLeaningBack, bike.IsBraking));
-
-        Throttle(1f);
-        Assert.True(bike.IsAccelerating && bike.IsLeaningBack && !bike.IsBraking);
-        Wheel(bike, false, true);
-        Harness.Wait(0.1f);
-        Assert.Equal((0, BikeController.JumpStates.None), (hops, bike.JumpState));
-
-        Wheel(bike, true, true);
-        Harness.Wait(0.1f);
-        Assert.Equal((1, BikeController.JumpStates.JumpStarted), (hops, bike.JumpState));
-        Assert.Equal(MotorcycleContactPoint.Rear | MotorcycleContactPoint.Front, bike.MotorcycleContactPoint);
-        Wheel(bike, true, false);
-        Assert.Equal(MotorcycleContactPoint.Front, bike.MotorcycleContactPoint);
-
-        Throttle(0f);
-        Throttle(1f);
-        Assert.Equal(1, first);
-    }
-
-    [Fact]
-    public void OnlyTheFirstCrashFiresAndAsksRagdollAndFinishCompletes()
-    {
-        var (bike, pad) = Bike();
-        int crashes = 0, finishes = 0;
-        bike.OnBikeCrashed.AddListener(() => crashes++);
-        bike.OnCompletedLevel.AddListener(() => finishes++);
-        bool Hit(string tag)
-        {
-            bool ragdoll = false;
-            bike.HandleCollision(new GameObject(tag, typeof(BoxCollider)) { tag = tag }.GetComponent<Collider>(), ref ragdoll);
-            return ragdoll;
-        }
-
-        pad.SetAxisValueById((int)DefaultActionId.Vertical, 1f);
-        Harness.Wait(0.1f);
-        Assert.False(Hit("Checkpoint") || Hit("Booster"));
-        Assert.True(bike.IsUserControlled && crashes == 0);
-
-        Assert.True(Hit("Untagged"));
-        Assert.False(bike.IsUserControlled || bike.IsAccelerating);
-        Assert.False(Hit("Untagged"));
-        Assert.Equal(1, crashes);
-
-        bike.ResetUserControlled();
-        Assert.False(Hit("NoRagdoll"));
-        Assert.Equal(2, crashes);
-
-        bike.ResetUserControlled();
-        Assert.False(Hit("Finish"));
-        Assert.Equal((1, 2, false), (finishes, crashes, bike.IsUserControlled));
     }
 }

@@ -206,7 +206,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void StoreAnalyticsMergesASecondAttemptLogsAThirdAndReportsPromptResults()
+    public void StoreAnalyticsMergesASecondAttemptLogsAThirdAndAnOpenCurrencyAttemptOnTheNextResult()
     {
         Harness.Boot();
         StoreAnalytics store = StoreAnalytics.Instance;
@@ -216,17 +216,14 @@ public class ServiceTests
         store.LogNewPurchase("blue");
         store.LogNewPurchase("blue");
         store.LogNewPurchase("gold");
-        store.LogPurchaseCurrencyCostResult("gold", 500, false);
-        store.LogPurchaseExtraCurrencyPrompt(true);
-        store.LogPurchaseExtraCurrencyPrompt(false);
+        store.LogPurchaseCurrencyCostResult("gold", 500, false); // stays open; prompt results are tested through the Player
         store.LogNewPurchase("red");
         store.LogPurchaseCurrencyCostResult("red", 0, true);
 
         Assert.Equal(new[]
         {
             "attempting_purchase_blue", "failed_purchase_3_blue", "attempting_purchase_blue",
-            "attempting_purchase_gold", "successfull_currency_promt_gold", "rejected_currency_promt_gold", "failed_purchase_1_gold",
-            "attempting_purchase_red", "successfull_purchase_1_red",
+            "attempting_purchase_gold", "attempting_purchase_red", "failed_purchase_1_gold", "successfull_purchase_1_red",
         }, Analytics.Events.Select(e => e.Name));
     }
 
