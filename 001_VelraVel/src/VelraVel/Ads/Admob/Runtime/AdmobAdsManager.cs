@@ -310,8 +310,8 @@ namespace VelraVel.Ads.Admob.Runtime
             }
 
             // Converts pixels to density-independent units, with 160 dpi as 1. For example, 320
-            // dpi gives a ratio of 2.
-            var ratio = Screen.dpi / 160f;
+            // dpi gives a ratio of 2. An unknown density (0) counts as 160 dpi.
+            var ratio = Screen.dpi > 0 ? Screen.dpi / 160f : 1f;
             // The horizontal offset is 2.5% of the screen width, in dp. For example, 1080 px at
             // ratio 2 gives 1080 × 0.025 / 2 = 13.5, cast to 13.
             var width = Screen.width * 0.025f / ratio;
@@ -472,8 +472,8 @@ namespace VelraVel.Ads.Admob.Runtime
 
         /// <summary>
         /// Replaces the banner with one at the given size and position. The old view's handlers are
-        /// detached, but that view itself is only dropped here, not destroyed. This method does not
-        /// request an ad, so LoadBanner() has to follow.
+        /// detached and the view destroyed, and a load it had in flight no longer blocks the next.
+        /// This method does not request an ad, so LoadBanner() has to follow.
         /// </summary>
         public void LoadBanner(AdSize adSize, AdPosition adPosition)
         {
@@ -482,10 +482,22 @@ namespace VelraVel.Ads.Admob.Runtime
                 _bannerAd.OnAdLoaded -= BannerAdLoaded;
                 _bannerAd.OnAdClosed -= ReloadBannerAd;
                 _bannerAd.OnAdFailedToLoad -= BannerAdOnFailedToLoad;
+                _bannerAd.Destroy();
                 _bannerAd = null;
+                _loadingBannerAd = false;
             }
 
-            // _settings is read here without the null reload the other loaders do.
+            if (_settings == null)
+            {
+                _settings = ResourceSingleton<AdmobAdsSettings>.Instance;
+
+                if (_settings == null)
+                {
+                    Debug.Log("Settings could not be loaded.");
+                    return;
+                }
+            }
+
             if (_settings.ShowBanner && !string.IsNullOrEmpty(_settings.BannerId))
                 _bannerAd = new BannerView(_settings.BannerId, adSize, adPosition);
             else
@@ -666,13 +678,16 @@ namespace VelraVel.Ads.Admob.Runtime
         
         /// <summary>
         /// Runs once after the first scene loads. It reads _settings directly, which works only if
-        /// the Instance initialiser has already loaded them.
+        /// the Instance initialiser has already loaded them; without settings it loads nothing.
         /// </summary>
         [RuntimeInitializeOnLoadMethod]
         private static void InitialiseOnLoad()
         {
             Debug.Log("Here");
             
+            if (_settings == null)
+                return;
+
             if (_settings.LoadBannerOnGameStart)
                 Instance.LoadBanner();
             

@@ -16,35 +16,41 @@ namespace VelraVel.Ads.Admob.Runtime
         [SerializeField] private PlatformSettings _androidSettings;
         [SerializeField] private PlatformSettings _iOSSettings;
         
+        /// <summary>
+        /// The block of the platform the game runs on: _iOSSettings on iOS, _androidSettings
+        /// elsewhere.
+        /// </summary>
+        private PlatformSettings PlatformBlock => Application.platform == RuntimePlatform.IPhonePlayer ? _iOSSettings : _androidSettings;
+
         // Getters
-        public bool IsTestMode => _androidSettings.OverrideSharedSettings ? 
-            _androidSettings.OverriddenSharedSettings.IsTestMode : _sharedSettings.IsTestMode;
+        public bool IsTestMode => PlatformBlock.OverrideSharedSettings ? 
+            PlatformBlock.OverriddenSharedSettings.IsTestMode : _sharedSettings.IsTestMode;
         /// <summary>
         /// Precedence: &amp;&amp; binds tighter than ?:, so this reads as (ShowBanner &amp;&amp;
         /// Override) ? overridden value : shared value. When ShowBanner is false, the shared
         /// LoadBannerOnGameStart is returned.
         /// </summary>
-        public bool LoadBannerOnGameStart => ShowBanner && _androidSettings.OverrideSharedSettings ? 
-            _androidSettings.OverriddenSharedSettings.LoadBannerOnGameStart : _sharedSettings.LoadBannerOnGameStart;
-        public bool LoadInterstitialOnGameStart => ShowInterstitial && _androidSettings.OverrideSharedSettings ? 
-            _androidSettings.OverriddenSharedSettings.LoadInterstitialOnGameStart : _sharedSettings.LoadInterstitialOnGameStart;
-        public bool LoadRewardedInterstitialOnGameStart => ShowRewardedInterstitial && _androidSettings.OverrideSharedSettings ? 
-            _androidSettings.OverriddenSharedSettings.LoadRewardedInterstitialOnGameStart : _sharedSettings.LoadRewardedInterstitialOnGameStart;
-        public bool ShowBanner => _androidSettings.OverrideSharedSettings ? 
-            _androidSettings.OverriddenSharedSettings.ShowBanner : _sharedSettings.ShowBanner;
-        public bool ShowInterstitial => _androidSettings.OverrideSharedSettings ? 
-            _androidSettings.OverriddenSharedSettings.ShowInterstitial : _sharedSettings.ShowInterstitial;
-        public bool ShowRewardedInterstitial => _androidSettings.OverrideSharedSettings ? 
-            _androidSettings.OverriddenSharedSettings.ShowRewardedInterstitial : _sharedSettings.ShowRewardedInterstitial;
-        public float InterstitialDelay => _androidSettings.OverrideSharedSettings ? 
-            _androidSettings.OverriddenSharedSettings.InterstitialDelay : _sharedSettings.InterstitialDelay;
+        public bool LoadBannerOnGameStart => ShowBanner && PlatformBlock.OverrideSharedSettings ? 
+            PlatformBlock.OverriddenSharedSettings.LoadBannerOnGameStart : _sharedSettings.LoadBannerOnGameStart;
+        public bool LoadInterstitialOnGameStart => ShowInterstitial && PlatformBlock.OverrideSharedSettings ? 
+            PlatformBlock.OverriddenSharedSettings.LoadInterstitialOnGameStart : _sharedSettings.LoadInterstitialOnGameStart;
+        public bool LoadRewardedInterstitialOnGameStart => ShowRewardedInterstitial && PlatformBlock.OverrideSharedSettings ? 
+            PlatformBlock.OverriddenSharedSettings.LoadRewardedInterstitialOnGameStart : _sharedSettings.LoadRewardedInterstitialOnGameStart;
+        public bool ShowBanner => PlatformBlock.OverrideSharedSettings ? 
+            PlatformBlock.OverriddenSharedSettings.ShowBanner : _sharedSettings.ShowBanner;
+        public bool ShowInterstitial => PlatformBlock.OverrideSharedSettings ? 
+            PlatformBlock.OverriddenSharedSettings.ShowInterstitial : _sharedSettings.ShowInterstitial;
+        public bool ShowRewardedInterstitial => PlatformBlock.OverrideSharedSettings ? 
+            PlatformBlock.OverriddenSharedSettings.ShowRewardedInterstitial : _sharedSettings.ShowRewardedInterstitial;
+        public float InterstitialDelay => PlatformBlock.OverrideSharedSettings ? 
+            PlatformBlock.OverriddenSharedSettings.InterstitialDelay : _sharedSettings.InterstitialDelay;
 
         /// <summary>
         /// Ad unit ids always come from the platform block and are never shared.
         /// </summary>
-        public string BannerId => _androidSettings.BannerId;
-        public string InterstitialId => _androidSettings.InterstitialId;
-        public string RewardedInterstitialId => _androidSettings.RewardedInterstitialId;
+        public string BannerId => PlatformBlock.BannerId;
+        public string InterstitialId => PlatformBlock.InterstitialId;
+        public string RewardedInterstitialId => PlatformBlock.RewardedInterstitialId;
         /// <summary>
         /// Test device ids always come from the shared block, even when the platform override is
         /// on.

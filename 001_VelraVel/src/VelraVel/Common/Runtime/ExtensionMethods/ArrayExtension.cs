@@ -9,7 +9,7 @@ namespace VelraVel.Common.Runtime.ExtensionMethods
         {
             for (var i = 0; i < array.Length; i++)
             {
-                if (array[i].Equals(@object))
+                if (Equals(array[i], @object))
                 {
                     return i;
                 }

@@ -74,12 +74,23 @@ namespace VelraVel.Common.Runtime.Gui
                 if (popupVisuals == null)
                 {
                     popupVisuals = InstanciatePopupVisuals(resourcePath);
+                    if (popupVisuals == null)
+                    {
+                        return null;
+                    }
+
                     _popupInstances[resourcePath].Add(popupVisuals);
                 }
             }
             else
             {
                 popupVisuals = InstanciatePopupVisuals(resourcePath);
+                // A path with no prefab gives null, which is neither pooled nor placed.
+                if (popupVisuals == null)
+                {
+                    return null;
+                }
+
                 _popupInstances.Add(resourcePath, new List<PopupVisuals> {popupVisuals});
             }
 

@@ -38,10 +38,11 @@ namespace VelraVel.Common.Runtime.Utils
                 }
 
                 // Replacing the instance is opt-in per type through AllowSetInstance; the old
-                // instance is not destroyed here.
+                // instance is not destroyed here, and the new one is initialised on first access.
                 if (attribute.AllowSetInstance)
                 {
                     _instance = value;
+                    IsInitialised = false;
                 }
                 else
                 {
@@ -281,8 +282,9 @@ namespace VelraVel.Common.Runtime.Utils
         
         private void OnDestroy()
         {
-            // A duplicate being destroyed must not run CleanUp or clear the live instance.
-            if (_instance != null && _instance != this) { return; }
+            // A duplicate being destroyed, or a copy that never was the live instance, must not run
+            // CleanUp or clear the live instance.
+            if (_instance != this) { return; }
             
             CleanUp();
             

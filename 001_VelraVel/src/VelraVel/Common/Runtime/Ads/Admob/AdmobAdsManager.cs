@@ -30,7 +30,6 @@ namespace VelraVel.Common.Runtime.Ads.Admob
 
         private readonly InterstitialAd _interstitialAd;
         private readonly RewardBasedVideoAd _rewardedInterstitialAd;
-        private readonly List<string> _testDeviceIds = new List<string> { "TEST_DEVICE_ID_1", "TEST_DEVICE_ID_2" };
 
         /// <summary>
         /// These public events forward to the plugin's ad objects. If an ad was not created, both
@@ -172,6 +171,13 @@ namespace VelraVel.Common.Runtime.Ads.Admob
             remove { _onInterstitialAdFailedToLoad -= value; }
         }
 
+        public event EventHandler<AdmobAdsFailedToLoadEventArgs> OnRewardedInterstitialAdFailedToLoad
+        {
+            add { _onRewardedInterstitialAdFailedToLoad += value; }
+
+            remove { _onRewardedInterstitialAdFailedToLoad -= value; }
+        }
+
         /// <summary>
         /// Reading Instance runs the static constructor, which builds both ads from the settings.
         /// </summary>
@@ -208,7 +214,7 @@ namespace VelraVel.Common.Runtime.Ads.Admob
             if (_rewardedInterstitialAd != null)
             {
                 _rewardedInterstitialAd.OnAdClosed += ReloadRewardedInterstitialAd;
-                _rewardedInterstitialAd.OnAdFailedToLoad += InterstitialAdOnAdFailedToLoad;
+                _rewardedInterstitialAd.OnAdFailedToLoad += RewardedInterstitialAdOnAdFailedToLoad;
             }
         }
 
@@ -240,11 +246,11 @@ namespace VelraVel.Common.Runtime.Ads.Admob
 
             var builder = new AdRequest.Builder();
 
-            // In test mode every request carries the listed test device ids. Outside test mode the
-            // list is ignored.
+            // In test mode every request carries the test device ids of the settings. Outside test
+            // mode the list is ignored.
             if (settings.IsTestMode)
             {
-                foreach (var testDeviceId in _testDeviceIds)
+                foreach (var testDeviceId in settings.DeviceIds)
                 {
                     builder.AddTestDevice(testDeviceId);
                 }
@@ -276,7 +282,7 @@ namespace VelraVel.Common.Runtime.Ads.Admob
             var builder = new AdRequest.Builder();
             if (settings.IsTestMode)
             {
-                foreach (var testDeviceId in _testDeviceIds)
+                foreach (var testDeviceId in settings.DeviceIds)
                 {
                     builder.AddTestDevice(testDeviceId);
                 }
@@ -390,6 +396,14 @@ namespace VelraVel.Common.Runtime.Ads.Admob
             if (_onInterstitialAdFailedToLoad != null)
             {
                 _onInterstitialAdFailedToLoad(sender, new AdmobAdsFailedToLoadEventArgs(adFailedToLoadEventArgs.Message));
+            }
+        }
+
+        private void RewardedInterstitialAdOnAdFailedToLoad(object sender, AdFailedToLoadEventArgs adFailedToLoadEventArgs)
+        {
+            if (_onRewardedInterstitialAdFailedToLoad != null)
+            {
+                _onRewardedInterstitialAdFailedToLoad(sender, new AdmobAdsFailedToLoadEventArgs(adFailedToLoadEventArgs.Message));
             }
         }
     }

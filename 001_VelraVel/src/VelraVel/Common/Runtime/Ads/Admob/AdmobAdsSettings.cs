@@ -33,31 +33,41 @@ namespace VelraVel.Common.Runtime.Ads.Admob
         #region Properties
 
         /// <summary>
-        /// Each shared value comes from the override block of _androidSettings when its
+        /// The block of the platform the game runs on: _iOSSettings on iOS, _androidSettings
+        /// elsewhere.
+        /// </summary>
+        private PlatformSettings PlatformBlock { get { return Application.platform == RuntimePlatform.IPhonePlayer ? _iOSSettings : _androidSettings; } }
+
+        /// <summary>
+        /// Each shared value comes from the override block of the platform's settings when its
         /// OverrideSharedSettings is true, and from _sharedSettings otherwise.
         /// </summary>
-        public bool IsTestMode { get { return _androidSettings.OverrideSharedSettings ? _androidSettings.OverriddenSharedSettings.IsTestMode : _sharedSettings.IsTestMode; } }
+        public bool IsTestMode { get { return PlatformBlock.OverrideSharedSettings ? PlatformBlock.OverriddenSharedSettings.IsTestMode : _sharedSettings.IsTestMode; } }
         /// <summary>
         /// Load-on-start is true only when the matching show switch is also true. For example,
         /// LoadBannerOnGameStart on with ShowBanner off gives false.
         /// </summary>
-        public bool LoadBannerOnGameStart { get { return ShowBanner && (_androidSettings.OverrideSharedSettings ? _androidSettings.OverriddenSharedSettings.LoadBannerOnGameStart : _sharedSettings.LoadBannerOnGameStart); } }
-        public bool LoadInterstitialOnGameStart { get { return ShowInterstitial && (_androidSettings.OverrideSharedSettings ? _androidSettings.OverriddenSharedSettings.LoadInterstitialOnGameStart : _sharedSettings.LoadInterstitialOnGameStart); } }
-        public bool LoadRewardedInterstitialOnGameStart { get { return ShowRewardedInterstitial && (_androidSettings.OverrideSharedSettings ? _androidSettings.OverriddenSharedSettings.LoadRewardedInterstitialOnGameStart : _sharedSettings.LoadRewardedInterstitialOnGameStart); } }
-        public bool ShowBanner { get { return _androidSettings.OverrideSharedSettings ? _androidSettings.OverriddenSharedSettings.ShowBanner : _sharedSettings.ShowBanner; } }
-        public bool ShowInterstitial { get { return _androidSettings.OverrideSharedSettings ? _androidSettings.OverriddenSharedSettings.ShowInterstitial : _sharedSettings.ShowInterstitial; } }
-        public bool ShowRewardedInterstitial { get { return _androidSettings.OverrideSharedSettings ? _androidSettings.OverriddenSharedSettings.ShowRewardedInterstitial : _sharedSettings.ShowRewardedInterstitial; } }
+        public bool LoadBannerOnGameStart { get { return ShowBanner && (PlatformBlock.OverrideSharedSettings ? PlatformBlock.OverriddenSharedSettings.LoadBannerOnGameStart : _sharedSettings.LoadBannerOnGameStart); } }
+        public bool LoadInterstitialOnGameStart { get { return ShowInterstitial && (PlatformBlock.OverrideSharedSettings ? PlatformBlock.OverriddenSharedSettings.LoadInterstitialOnGameStart : _sharedSettings.LoadInterstitialOnGameStart); } }
+        public bool LoadRewardedInterstitialOnGameStart { get { return ShowRewardedInterstitial && (PlatformBlock.OverrideSharedSettings ? PlatformBlock.OverriddenSharedSettings.LoadRewardedInterstitialOnGameStart : _sharedSettings.LoadRewardedInterstitialOnGameStart); } }
+        public bool ShowBanner { get { return PlatformBlock.OverrideSharedSettings ? PlatformBlock.OverriddenSharedSettings.ShowBanner : _sharedSettings.ShowBanner; } }
+        public bool ShowInterstitial { get { return PlatformBlock.OverrideSharedSettings ? PlatformBlock.OverriddenSharedSettings.ShowInterstitial : _sharedSettings.ShowInterstitial; } }
+        public bool ShowRewardedInterstitial { get { return PlatformBlock.OverrideSharedSettings ? PlatformBlock.OverriddenSharedSettings.ShowRewardedInterstitial : _sharedSettings.ShowRewardedInterstitial; } }
         /// <summary>
         /// Resolved like the other shared values, defaulting to 10 in a new SharedSettings. Nothing
         /// in the manager reads it.
         /// </summary>
-        public float InterstitialDelay { get { return _androidSettings.OverrideSharedSettings ? _androidSettings.OverriddenSharedSettings.InterstitialDelay : _sharedSettings.InterstitialDelay; } } 
+        public float InterstitialDelay { get { return PlatformBlock.OverrideSharedSettings ? PlatformBlock.OverriddenSharedSettings.InterstitialDelay : _sharedSettings.InterstitialDelay; } } 
         /// <summary>
-        /// Ids bypass the override choice and always come from _androidSettings.
+        /// Ids bypass the override choice and always come from the platform's block.
         /// </summary>
-        public string BannerId { get { return _androidSettings.BannerId; } }
-        public string InterstitialId { get { return _androidSettings.InterstitialId; } }
-        public string RewardedInterstitialId { get { return _androidSettings.RewardedInterstitialId; } }
+        public string BannerId { get { return PlatformBlock.BannerId; } }
+        public string InterstitialId { get { return PlatformBlock.InterstitialId; } }
+        public string RewardedInterstitialId { get { return PlatformBlock.RewardedInterstitialId; } }
+        /// <summary>
+        /// Test device ids always come from the shared block.
+        /// </summary>
+        public string[] DeviceIds { get { return _sharedSettings.DeviceIds; } }
 
         #endregion Properties
 
@@ -114,6 +124,9 @@ namespace VelraVel.Common.Runtime.Ads.Admob
             private bool _isTestMode;
 
             [SerializeField]
+            private string[] _deviceIds;
+
+            [SerializeField]
             private bool _loadBannerOnGameStart;
 
             [SerializeField]
@@ -143,6 +156,7 @@ namespace VelraVel.Common.Runtime.Ads.Admob
             #region Properties
 
             public bool IsTestMode { get { return _isTestMode; } }
+            public string[] DeviceIds { get { return _deviceIds; } }
             public bool LoadBannerOnGameStart { get { return _loadBannerOnGameStart; } }
             public bool LoadInterstitialOnGameStart { get { return _loadInterstitialOnGameStart; } }
             public bool LoadRewardedInterstitialOnGameStart { get { return _loadRewardedInterstitialOnGameStart; } }

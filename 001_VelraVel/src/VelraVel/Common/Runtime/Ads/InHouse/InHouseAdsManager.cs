@@ -60,7 +60,7 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 		private static readonly fsSerializer FsSerializer = new fsSerializer();
 		
 		private bool _isInHouseAdSupported;
-		private bool _isRequestBeingProcessed;
+		private readonly HashSet<AdSize> _adSizesBeingProcessed = new HashSet<AdSize>();
 		private float _lastSuccessfulRequestTime;
 
 		private Dictionary<AdSize, AdBannerData> _banners;
@@ -90,7 +90,8 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 				return;
 			}
 
-			if (_isRequestBeingProcessed)
+			// One request per size at a time; a request for another size runs beside it.
+			if (_adSizesBeingProcessed.Contains(adSize))
 			{
 				return;
 			}
@@ -209,14 +210,22 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 		{
 			var success = false;
 			
-			success = !FsSerializer.TryDeserialize(fsJsonParser.Parse(requestText), ref serverResponse).Failed;
+			// A body that is no JSON, or a promotion without its keys, counts as a failed deserialisation.
+			try
+			{
+				success = !FsSerializer.TryDeserialize(fsJsonParser.Parse(requestText), ref serverResponse).Failed;
+			}
+			catch (Exception)
+			{
+				success = false;
+			}
 			
 			return success;
 		}
 		
 		private IEnumerator LoadAdCoroutine(AdSize adSize, Action<AdBannerData> callback = null)
 		{
-			_isRequestBeingProcessed = true;
+			_adSizesBeingProcessed.Add(adSize);
 
 			// Get the request
 			using (var request = UnityWebRequest.Get(BaseUrl + _gameIdentifier))
@@ -228,7 +237,7 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 				{
 					Debug.LogFormat(this, request.error);
 					_onAdFailedToLoad.Invoke(request.error);
-					_isRequestBeingProcessed = false;
+					_adSizesBeingProcessed.Remove(adSize);
 					yield break;
 				}
 				
@@ -243,7 +252,7 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 				{
 					Debug.LogFormat(this, "The server response could not be deserialize.");
 					_onAdFailedToLoad.Invoke("The server response could not be deserialize.");
-					_isRequestBeingProcessed = false;
+					_adSizesBeingProcessed.Remove(adSize);
 					yield break;
 				}
 
@@ -252,7 +261,7 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 				{
 					Debug.LogFormat(this, serverResponse.ErrorMessage);
 					_onAdFailedToLoad.Invoke(serverResponse.ErrorMessage);
-					_isRequestBeingProcessed = false;
+					_adSizesBeingProcessed.Remove(adSize);
 					yield break;
 				}
 
@@ -260,7 +269,7 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 				if (serverResponse.Promotions.Count == 0)
 				{
 					_onAdFailedToLoad.Invoke("No inventory.");
-					_isRequestBeingProcessed = false;
+					_adSizesBeingProcessed.Remove(adSize);
 					yield break;
 				}
 				
@@ -282,7 +291,7 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 				// Check if any promotion was found
 				if (textureUrl == null)
 				{
-					_isRequestBeingProcessed = false;
+					_adSizesBeingProcessed.Remove(adSize);
 					yield break;
 				}
 
@@ -295,7 +304,7 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 					{
 						Debug.LogFormat(this, textureRequest.error);
 						_onAdFailedToLoad.Invoke(textureRequest.error);
-						_isRequestBeingProcessed = false;
+						_adSizesBeingProcessed.Remove(adSize);
 						yield break;
 					}
 
@@ -310,6 +319,8 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 					}
 					else if (_banners.ContainsKey(adSize))
 					{
+						// The replaced banner's texture is released.
+						Destroy(_banners[adSize].Texture2D);
 						_banners[adSize] = banner;
 					}
 					else
@@ -329,7 +340,7 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 			}
 			
 			_lastSuccessfulRequestTime = Time.realtimeSinceStartup;
-			_isRequestBeingProcessed = false;
+			_adSizesBeingProcessed.Remove(adSize);
 		}
 
 		[fsObject(Converter = typeof(InHouseAdServerJsonResponseConverter))]

@@ -100,6 +100,12 @@ namespace VelraVel.Common.Runtime.Ads.InHouse
 
 		private void Setup(AdBannerData bannerData)
 		{
+			// The loaded event carries every size's ad: only the one stored for this size is shown.
+			if (!InHouseAdsManager.Instance.IsAdReady(_adSize) || !InHouseAdsManager.Instance[_adSize].Equals(bannerData))
+			{
+				return;
+			}
+
 			_url = bannerData.Url;
 			
 			_rawImage.texture = bannerData.Texture2D;
