@@ -38,7 +38,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
         
         Debug.Log("Downloading remote file at "+levelData.AssetBundleUrl);
         // Version 1 is the cache key and a CRC of 0 skips the CRC check.
-        UnityWebRequest bundleRequest = UnityWebRequest.GetAssetBundle(levelData.AssetBundleUrl, 1, 0);
+        using UnityWebRequest bundleRequest = UnityWebRequest.GetAssetBundle(levelData.AssetBundleUrl, 1, 0);
         yield return bundleRequest.Send();
 
         if (bundleRequest.isError)
@@ -55,6 +55,7 @@ public class AssetBundleManager : SingletonMonoBehaviour<AssetBundleManager>
         }
         
         _loadedBundle = DownloadHandlerAssetBundle.GetContent(bundleRequest);
+        _loadedBundleUrl = levelData.AssetBundleUrl;
         
         // Only streamed scene bundles are accepted; anything else stops here.
         if (_loadedBundle == null || !_loadedBundle.isStreamedSceneAssetBundle)

@@ -101,15 +101,18 @@ public class CheckpointManager : MonoBehaviour
 		var checkpointRowIndex = -1;
 		var checkpointColumnIndex = -1;
 		CheckpointTriggers checkpointTriggerReached = null;
-		// Unlike the init loops, this assumes no null rows or zones. A later match overwrites an
-		// earlier one.
+		// Like the init loops, this skips null rows and zones. A later match overwrites an earlier
+		// one.
 		for (var i = 0; i < _checkpoints.Length; i++)
 		{
 			var checkpointTrigger = _checkpoints[i];
+			if (checkpointTrigger == null)
+				continue;
+
 			for (var j = 0; j < checkpointTrigger.Length; j++)
 			{
 				var checkpoint = checkpointTrigger[j];
-				if (!checkpoint.Equals(sender))
+				if (checkpoint == null || !checkpoint.Equals(sender))
 					continue;
 
 				checkpointTriggerReached = checkpointTrigger;
@@ -126,7 +129,8 @@ public class CheckpointManager : MonoBehaviour
 
 		for (var i = 0; i < checkpointTriggerReached.Length; i++)
 		{
-			checkpointTriggerReached[i].DisableCollider();
+			if (checkpointTriggerReached[i] != null)
+				checkpointTriggerReached[i].DisableCollider();
 		}
 
 		// The elapsed time is taken before saving, so the recorded split matches the value

@@ -54,6 +54,9 @@ public class DeathCounter : MonoBehaviour
 
     void OnActiveSceneChanged(UnityEngine.SceneManagement.Scene firstScene, UnityEngine.SceneManagement.Scene scene)
     {
+        // The level is left: saved once, then the counter is let go.
+        UnityEngine.SceneManagement.SceneManager.activeSceneChanged -= OnActiveSceneChanged;
+
         // Null when Start returned early because levels were not initialized.
         if (_deathCount == null)
             return;

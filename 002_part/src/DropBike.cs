@@ -10,7 +10,9 @@ public class DropBike : MonoBehaviour
 
     private void OnEnable()
     {
-        SaveTransformBreadthFirst(_motorcycleBody);
+        // The original pose is saved once, so a later enable does not save a dropped one.
+        if (_originalTransforms == null)
+            SaveTransformBreadthFirst(_motorcycleBody);
 
         _vehicleSelectManager = SingletonMonoBehaviour<VehicleSelectManager>.Instance;
 

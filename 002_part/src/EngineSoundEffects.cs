@@ -68,6 +68,9 @@ public class EngineSoundEffects : MonoBehaviour
     {
         // Stops the engine sound whenever the object is disabled, including scene unload.
         AkSoundEngine.PostEvent(_stopStateEvent, gameObject);
+
+        if (_bikeController != null)
+            _bikeController.OnFirstInput.RemoveListener(SetEngineRunning);
     }
 
     // Update is called once per frame

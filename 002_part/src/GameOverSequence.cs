@@ -110,20 +110,24 @@ public class GameOverSequence : MonoBehaviour
         Rigidbody bikeRigidbody = bikeController.Body;
 
         // Only horizontal distance is considered; the loop ends within 0.5 units of the death
-        // point.
+        // point, or once the bike no longer moves towards it.
         float distance = _deathPoint.position.x - bikeRigidbody.position.x;
 
         Vector3 v = bikeRigidbody.velocity;
 
-        while (Mathf.Abs(distance) > 0.5f)
+        while (Mathf.Abs(distance) > 0.5f && distance * bikeRigidbody.velocity.x > 0f)
         {
             yield return new WaitForFixedUpdate();
+
+            // The body's own velocity of this step, so gravity and bounces stay in y and z.
+            v = bikeRigidbody.velocity;
 
             if (Mathf.Abs(v.x) > 5.0f)
             {
                 // Damping grows as distance or speed shrink, e.g. distance 10 and speed 20
-                // multiply speed by about 0.9875. Below 5 units/s speed is left unchanged.
-                v.x *= (1 - (1 / (distance * distance) + (1 / (v.x * v.x))));
+                // multiply speed by about 0.9875, down to a stop, never a reversal, near the
+                // point. Below 5 units/s speed is left unchanged.
+                v.x *= Mathf.Max(0f, 1 - (1 / (distance * distance) + (1 / (v.x * v.x))));
                 bikeRigidbody.velocity = v;
             }
 

@@ -59,9 +59,9 @@ public class HelmetSelect : MonoBehaviour
         if (preview_found)
             return;
 
-        // An instantiated object's name ends in "(Clone)", so it will not match the asset name on
-        // later calls.
+        // The copy takes the asset's name, without "(Clone)", so later calls find it.
         GameObject go = Instantiate(selectedHelmetItem.Helmet);
+        go.name = selectedHelmetItem.Helmet.name;
         go.transform.parent = _previewContainer;
         go.transform.localPosition = Vector3.zero;
         go.transform.localRotation = Quaternion.identity;

@@ -91,9 +91,10 @@ public class HelmetVisuals : MonoBehaviour
         }
 
 
-        // Reaching here means no child had the prefab's name; the clone gets a "(Clone)" suffix,
-        // so a later enable will not match it by name and instantiates again.
+        // Reaching here means no child had the prefab's name; the clone takes that name, so a
+        // later enable finds it instead of instantiating again.
         var newHelmet = Instantiate(helmetItem.Helmet);
+        newHelmet.name = helmetItem.Helmet.name;
         newHelmet.transform.parent = _helmetParent;
         newHelmet.transform.localPosition = Vector3.zero;
         newHelmet.transform.localRotation = Quaternion.identity;

@@ -55,7 +55,7 @@ public class HorizontalSnapping : MonoBehaviour, IEndDragHandler
 
     /// <summary>
     /// Samples grid x for each normalized scroll position so snapping can compare raw positions.
-    /// With one child, the divisions by childCount - 1 divide by zero.
+    /// With one child, its only position is 0.
     /// </summary>
     void SavePositions()
     {
@@ -65,11 +65,11 @@ public class HorizontalSnapping : MonoBehaviour, IEndDragHandler
 
         for (int i = 0; i < childCount; ++i)
         {
-            _scrollRect.horizontalNormalizedPosition = (float)i / (float)(childCount - 1);
+            _scrollRect.horizontalNormalizedPosition = childCount > 1 ? (float)i / (float)(childCount - 1) : 0f;
 
             _positions.Add(_grid.transform.localPosition.x);
         }
-        _scrollRect.horizontalNormalizedPosition = (float)_startItemIndex / (float)(childCount - 1);
+        _scrollRect.horizontalNormalizedPosition = childCount > 1 ? (float)_startItemIndex / (float)(childCount - 1) : 0f;
         // Pagination needs one Toggle child per item, indexed like the grid.
         _pagination.transform.GetChild(_startItemIndex).GetComponent<Toggle>().isOn = true;
     }

@@ -228,17 +228,22 @@ public class LevelController : ScreenController
     {
         switch (_currentScreenIndex)
         {
-            // _timer is used without a null check here, unlike elsewhere in this class.
             case ScreenIndex.InGame:
 
-                _timer.Pause();
+                if (_timer != null)
+                {
+                    _timer.Pause();
+                }
                 Time.timeScale = 0f;
                 ShowScreen(ScreenIndex.PauseMenu);
                 break;
 
             case ScreenIndex.PauseMenu:
 
-                _timer.Resume();
+                if (_timer != null)
+                {
+                    _timer.Resume();
+                }
                 Time.timeScale = 1f;
                 ShowPreviousScreen();
                 break;

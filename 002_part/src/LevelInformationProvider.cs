@@ -25,11 +25,11 @@ public class LevelInformationProvider : MonoBehaviour
     public string LevelId{get{return _levelId;}set{_levelId = value;}}
 
     /// <summary>
-    /// The child components are found only once; an assigned array, even an empty one, is kept.
+    /// The child components are found only once; an assigned array that holds any is kept.
     /// </summary>
     private void OnValidate()
     {
-        if(_levelInformations != null)
+        if(_levelInformations != null && _levelInformations.Length > 0)
         {
             return;
         }

@@ -382,7 +382,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 			Debug.Log($"Downloading remote file at {levelData.AssetBundleUrl}");
 
 			// Starts downloading the remote asset, version is hardcoded to 1.
-			var www = UnityWebRequest.GetAssetBundle(levelData.AssetBundleUrl, 1, uint.MinValue);
+			using var www = UnityWebRequest.GetAssetBundle(levelData.AssetBundleUrl, 1, uint.MinValue);
 			yield return www.Send();
 
 			// On failure the main menu is loaded instead. _loadingLevel is cleared first because

@@ -41,8 +41,8 @@ public class LivesManager : SingletonMonoBehaviour<LivesManager>
 	//In case we need to know how many lives the player has without waiting for initialise
 	public static int GetCurrentLives()
 	{
-		// Falls back to 0, unlike Initialise, which falls back to LivesSettings.InitialAmount.
-		return ObscuredPrefs.GetInt(LivesIdentifierPattern, 0);
+		// Falls back to LivesSettings.InitialAmount, as Initialise does.
+		return ObscuredPrefs.GetInt(LivesIdentifierPattern, ResourceSingleton<LivesSettings>.Instance.InitialAmount);
 	}
 
 	public void AddLives(int amount)

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 using VelraVel.Common.Runtime.Utils;
 
 /// <summary>
-/// Button that returns to the main menu; the click listener is never removed.
+/// Button that returns to the main menu; each enable adds the click listener once.
 /// </summary>
 [RequireComponent(typeof(Button))]
 public class LoadMainMenu : MonoBehaviour
@@ -21,6 +21,7 @@ public class LoadMainMenu : MonoBehaviour
 
         if(_button != null)
         {
+            _button.onClick.RemoveListener(OnButtonCliked);
             _button.onClick.AddListener(OnButtonCliked);
         }
     }

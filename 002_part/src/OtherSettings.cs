@@ -30,16 +30,17 @@ public class OtherSettings : ResourceSingleton<OtherSettings>
 	private string _iOSRateUsUrl;
 
 	/// <summary>
-	/// Every link getter returns the Android value when it is set and the default otherwise. The
-	/// iOS fields are not read by any of these getters.
+	/// Every link getter returns the value of the platform, iOS on iOS and Android elsewhere, when
+	/// it is set and the default otherwise.
 	/// </summary>
 	public static string PrivacyPolicyUrl
 	{
 		get
 		{
-			if (!string.IsNullOrEmpty(Instance._androidPrivacyPolicyUrl))
+			string platformUrl = Application.platform == RuntimePlatform.IPhonePlayer ? Instance._iOSPrivacyPolicyUrl : Instance._androidPrivacyPolicyUrl;
+			if (!string.IsNullOrEmpty(platformUrl))
 			{
-				return Instance._androidPrivacyPolicyUrl;
+				return platformUrl;
 			}
 
 			return Instance._defaultPrivacyPolicyUrl;
@@ -50,9 +51,10 @@ public class OtherSettings : ResourceSingleton<OtherSettings>
 	{
 		get
 		{
-			if (!string.IsNullOrEmpty(Instance._androidAboutUsUrl))
+			string platformUrl = Application.platform == RuntimePlatform.IPhonePlayer ? Instance._iOSAboutUsUrl : Instance._androidAboutUsUrl;
+			if (!string.IsNullOrEmpty(platformUrl))
 			{
-				return Instance._androidAboutUsUrl;
+				return platformUrl;
 			}
 
 			return Instance._defaultAboutUsUrl;
@@ -63,9 +65,10 @@ public class OtherSettings : ResourceSingleton<OtherSettings>
 	{
 		get
 		{
-			if (!string.IsNullOrEmpty(Instance._androidRateUsUrl))
+			string platformUrl = Application.platform == RuntimePlatform.IPhonePlayer ? Instance._iOSRateUsUrl : Instance._androidRateUsUrl;
+			if (!string.IsNullOrEmpty(platformUrl))
 			{
-				return Instance._androidRateUsUrl;
+				return platformUrl;
 			}
 
 			return Instance._defaultRateUsUrl;

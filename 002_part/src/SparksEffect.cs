@@ -38,7 +38,7 @@ public class SparksEffect : MonoBehaviour
 
     private void Update()
     {
-        if (_particleSystem == null)
+        if (_particleSystem == null || _bikeController == null)
             return;
 
         // Emission scales with bike speed, e.g. rate 2 at 10 units/s gives 20 particles.

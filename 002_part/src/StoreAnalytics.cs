@@ -108,7 +108,8 @@ public class StoreAnalytics : SingletonMonoBehaviour<StoreAnalytics>
 
 		foreach (var currentSequence in new List<PurchaseSequence>(_purchaseSequences))
 		{
-			if (currentSequence.IsCurrencyBased)
+			// An open currency attempt of another product is logged; this product's own goes on.
+			if (currentSequence.IsCurrencyBased && (currentSequence.Product == null || currentSequence.Product.Cost != costData))
 			{
 				currentSequence.LogSequence();
 				_purchaseSequences.Remove(currentSequence);
@@ -142,7 +143,8 @@ public class StoreAnalytics : SingletonMonoBehaviour<StoreAnalytics>
 
 		foreach (var currentSequence in new List<PurchaseSequence>(_purchaseSequences))
 		{
-			if (currentSequence.IsCurrencyBased)
+			// An open currency attempt of another product is logged; this product's own goes on.
+			if (currentSequence.IsCurrencyBased && currentSequence.ProductName != productName)
 			{
 				currentSequence.LogSequence();
 				_purchaseSequences.Remove(currentSequence);

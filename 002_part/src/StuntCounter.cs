@@ -21,7 +21,7 @@ public class StuntCounter : MonoBehaviour {
         this.InitializeSerializedFields();
         LevelManager levelManager = SingletonMonoBehaviour<LevelManager>.Instance;
         // With no initialized level, _stuntCount stays null and the scene-change save is never
-        // hooked up, but Update still runs.
+        // hooked up, but Update still runs and raises the flip events.
         if (!levelManager.Initialized)
             return;
         LevelData levelData  = levelManager.CurrentLevelData;
@@ -43,7 +43,7 @@ public class StuntCounter : MonoBehaviour {
         // counts once.
         if (_bikeController.Body.rotation.eulerAngles.z > 320 && this._possibleFlip) {
             this._possibleFlip = false;
-            this._stuntCount.IncrementBackflip();
+            this._stuntCount?.IncrementBackflip();
             this._onBackFlipEvent.Invoke();
         }
 
@@ -51,7 +51,7 @@ public class StuntCounter : MonoBehaviour {
         // wrapped after the arming band.
         if (_bikeController.Body.rotation.eulerAngles.z < 30 && this._possibleFlip) {
             this._possibleFlip = false;
-            this._stuntCount.IncrementFrontflip();
+            this._stuntCount?.IncrementFrontflip();
             this._onFrontFlipEvent.Invoke();
         }
     }
@@ -62,10 +62,11 @@ public class StuntCounter : MonoBehaviour {
     }
 
     /// <summary>
-    /// Saves on every active scene change while subscribed, so counts persist when the level is
-    /// left.
+    /// Saves on the first active scene change, the level being left, so counts persist, then lets
+    /// the counter go.
     /// </summary>
     private void OnActiveSceneChanged(Scene firstScene, Scene scene) {
+        SceneManager.activeSceneChanged -= OnActiveSceneChanged;
         if (_stuntCount == null)
             return;
         this._stuntCount.Save();

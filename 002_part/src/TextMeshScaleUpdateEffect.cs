@@ -179,6 +179,8 @@ public class TextMeshScaleUpdateEffect : TextUpdateEffect
 
     public override void UpdateText(string text)
     {
+        // Fields left unassigned are found on this object first.
+        InitializeSerializedFields();
         _textQueue.Enqueue(text);
         // Two yoyo loops of half the duration go up to the scale and back, a full pulse in the set
         // duration. The text is swapped when the tween starts, at normal size.

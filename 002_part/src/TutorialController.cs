@@ -123,9 +123,9 @@ public class TutorialController : MonoBehaviour {
             yield return null;
         }
 
-        // Hides the panel on exit, but timeScale is not restored here. It stays 0 if the loop ends
-        // while the bike is not leaning back.
-        this.DeactivateLeanBackward();
+        // Hides the panel on exit and restores timeScale, which the force held at 0 while the bike
+        // was not leaning back.
+        this.DeactivateForceLeanBackward();
         this._forceInputCondition = null;
     }
 

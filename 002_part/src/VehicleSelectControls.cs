@@ -32,6 +32,15 @@ public class VehicleSelectControls : MonoBehaviour {
     }
 
     /// <summary>
+    /// Subscribes again when enabled after Start, which subscribed the first time.
+    /// </summary>
+    private void OnEnable() {
+        if (this._vehicleSelectManager == null)
+            return;
+        this._vehicleSelectManager.OnSkinSelected += this.InvokeSelectionEvents;
+    }
+
+    /// <summary>
     /// Unsubscribes so the singleton does not call into a disabled object.
     /// </summary>
     private void OnDisable() {

@@ -37,13 +37,16 @@ public class VehicleSelectManager : SingletonMonoBehaviour<VehicleSelectManager>
             if (this._lastUnlockedItem == null && !skinItem.Locked)
                 this._lastUnlockedItem = skinItem;
 
-            // A saved id that matches no skin leaves _selectedItem null, and the next line then
-            // throws.
+            // A saved id that matches no skin leaves _selectedItem null here.
             if (!selectedSkin.Equals(skinItem.UniqueId))
                 continue;
 
             this._selectedItem = skinItem;
         }
+
+        // A saved id that matched no skin falls back to the first unlocked one.
+        if (this._selectedItem == null)
+            this._selectedItem = this._lastUnlockedItem;
 
         // Makes the reverting target the current selection if it is usable.
         if (!this._selectedItem.Locked)

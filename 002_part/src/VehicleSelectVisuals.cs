@@ -41,6 +41,17 @@ public class VehicleSelectVisuals : MonoBehaviour
         }
     }
 
+    private void OnEnable()
+    {
+        // Subscribes again when enabled after Start, which subscribed the first time.
+        if (_vehicleSelectManager == null)
+        {
+            return;
+        }
+
+        _vehicleSelectManager.OnSkinSelected += OnSkinSelected;
+    }
+
     private void OnDisable()
     {
         // Start may not have run yet, leaving no manager to unsubscribe from.

@@ -168,12 +168,12 @@ public class MenuTests
     {
         string prefs = Prefs();
         string output = Harness.Play("tap Helmet racer\ninspect Helmet Preview\ntap Equip Helmet", prefs);
-        Assert.Contains("children Racer Helmet(Clone)", Harness.After(output, "inspect Helmet Preview"));
+        Assert.Contains("children Racer Helmet\n", Harness.After(output, "inspect Helmet Preview"));
         Assert.Equal("racer", (string)Harness.Saved(prefs)["helmet-id"]); // written when the session quits
 
         output = Harness.Play("show\ntap Play\nwait 2\ninspect Head", prefs);
         Assert.Contains("| helmet racer", Harness.After(output, "show"));
-        Assert.Contains("children Racer Helmet(Clone)", Harness.After(output, "inspect Head"));
+        Assert.Contains("children Racer Helmet\n", Harness.After(output, "inspect Head"));
         Assert.Contains("Analytics exit_level_desert-1", Harness.After(output, "quit")); // the level's objects are destroyed
     }
 
