@@ -23,6 +23,9 @@ public class TdNewSingleton : SingletonMonoBehaviour<TdNewSingleton> { public in
 
 public class TdPlainSingleton : SingletonMonoBehaviour<TdPlainSingleton> { }
 
+[Singleton(new[] { Kind.CreateOnNewGameObject }, allowSetInstance: true)]
+public class TdSetSingleton : SingletonMonoBehaviour<TdSetSingleton> { public int Initialised; protected override void Initialise() => Initialised++; }
+
 [ResourceSingleton("Assets/Resources/Settings")]
 public class TdMissingSettings : ResourceSingleton<TdMissingSettings> { }
 
@@ -162,6 +165,10 @@ public class FrameworkTests
         Harness.Wait(0.2f);
         Assert.False(timed.IsShowing);
         Time.timeScale = 1f;
+
+        // A path with no prefab gives no popup, now and on the next request.
+        Assert.Null(PopupManager.GetPopupInstance(null, "No Popup", "Lives"));
+        Assert.Null(PopupManager.GetPopupInstance(null, "No Popup", "Lives"));
         pool.Clear();
     }
 
@@ -196,6 +203,13 @@ public class FrameworkTests
         Assert.Null(TdNewSingleton.Instance);
         var rebuilt = new GameObject("Scene").AddComponent<TdSceneSingleton>();
         Assert.Same(rebuilt, TdSceneSingleton.Instance);
+
+        // An instance set in place of an initialised one is initialised on first access.
+        Assert.Equal(1, TdSetSingleton.Instance.Initialised);
+        var replacement = new GameObject("Replacement");
+        replacement.SetActive(false);
+        TdSetSingleton.Instance = replacement.AddComponent<TdSetSingleton>();
+        Assert.Equal(1, TdSetSingleton.Instance.Initialised);
 
         Assert.Equal("https://studio.example/about", Harness.Get<string>(OtherSettings.Instance, "_defaultAboutUsUrl"));
         Assert.Contains("Settings/TdMissingSettings", Assert.Throws<ArgumentNullException>(() => TdMissingSettings.Instance).Message);
@@ -265,6 +279,7 @@ public class FrameworkTests
         Assert.Equal((0, -1), (ids.IndexOf("a"), ids.IndexOf("z")));
         Assert.True(ids.IndexOf("b", out int found) && found == 1);
         Assert.False(ids.IndexOf("z", out int missing) || missing != -1);
+        Assert.Equal((1, -1), (new[] { null, "a" }.IndexOf("a"), new[] { null, "a" }.IndexOf("z")));
         string[][] grid = { new[] { "a" }, new[] { "b", "c", "d" } };
         Assert.Equal(new[] { 1, 2 }, grid.IndexOf("d"));
         Assert.Equal(new[] { -1, -1 }, grid.IndexOf("z"));

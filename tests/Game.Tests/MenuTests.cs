@@ -1,7 +1,10 @@
 // Jobs 10-19 through the Player, then the skin and currency rules in this process.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -34,6 +37,25 @@ public class MenuTests
         Assert.Contains("Front Flips desert-1: 2\n", menu);
         Assert.Contains("Back Flips desert-1: 3\n", menu);
         Assert.Equal("{\"Frontflips\":2,\"Backflips\":3}", (string)Harness.Saved(prefs)["desert-1-stunts"]);
+
+        // The counter saves when its scene is left, then is no longer called on later changes.
+        Harness.Boot();
+        Engine.RegisterScene(20, "Elsewhere", () => { });
+        var bikeObject = new GameObject("Bike");
+        bikeObject.SetActive(false);
+        var bike = bikeObject.AddComponent<BikeController>();
+        Harness.Set(bike, "_body", new GameObject("Body").AddComponent<Rigidbody>());
+        var counterObject = new GameObject("Stunts");
+        counterObject.SetActive(false);
+        Harness.Set(counterObject.AddComponent<StuntCounter>(), "_bikeController", bike);
+        counterObject.SetActive(true);
+        Harness.Wait(0.02f);
+        int Counters() => ((Delegate)typeof(SceneManager).GetField("activeSceneChanged", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
+            ?.GetInvocationList().Count(d => d.Target is StuntCounter) ?? 0;
+        Assert.Equal(1, Counters());
+        SceneManager.LoadScene(20);
+        Harness.Wait(0.02f);
+        Assert.Equal(0, Counters());
     }
 
     [Fact]
@@ -50,6 +72,17 @@ public class MenuTests
         Assert.Contains("Back Flips desert-1: 1\n", menu);
         Assert.Contains("Best desert-2: N/A\n", menu);
         Assert.Contains("animator hidden=False, achievement=0.5", Harness.After(output, "inspect Best desert-1")); // 45.05 s meets the 60 s tier, not the 30 s one
+
+        // A button whose list of informations was never filled finds them among its children.
+        Harness.Boot();
+        var button = new GameObject("Level desert-2");
+        var deaths = new GameObject("Deaths desert-2").AddComponent<DeathCountVisuals>();
+        deaths.transform.SetParent(button.transform);
+        button.SetActive(false);
+        Harness.Set(button.AddComponent<LevelInformationProvider>(), "_levelId", "desert-2");
+        button.SetActive(true);
+        Harness.Wait(0.02f);
+        Assert.Equal("desert-2", deaths.LevelId);
     }
 
     [Fact]
@@ -201,13 +234,17 @@ public class MenuTests
                                      "trigger Tutorial Brake Zone | Body\nwait 2.5\nshow 1\npress Brake\nwait 0.1\nshow 2\nrelease Brake\nwait 0.5\n" +
                                      "trigger Tutorial Brake Zone | Body\npress Brake\nwait 1\nshow 3\nwait 1.1\nshow 4\nrelease Brake\nwait 0.5\n" +
                                      "trigger Tutorial Force Zone | Body\nwait 0.2\nshow 5\npress Lean Back\nwait 0.2\nshow 6\nrelease Lean Back\nwait 0.5\nshow 7\n" +
-                                     "press Lean Back\nwait 0.2\ntrigger Tutorial Force End | Body\nrelease Lean Back\nwait 0.5\nshow 8");
+                                     "press Lean Back\nwait 0.2\ntrigger Tutorial Force End | Body\nrelease Lean Back\nwait 0.5\nshow 8\n" +
+                                     "trigger Tutorial Force Zone | Body\nwait 0.2\ntrigger Tutorial Force End | Body\nwait 0.2\nshow 9");
 
         // 1: 2 s passed, no brake; 3: braking, but under 2 s; 5, 7: not leaning back.
         for (int i = 1; i <= 8; i++)
             Assert.Contains("time scale " + (i % 2 == 0 ? 1 : 0) + "\n", Harness.After(output, "show " + i));
         Assert.Contains("Lean Back Panel: Tilt back", Harness.After(output, "show 7"));
         Assert.DoesNotContain("Lean Back Panel", Harness.After(output, "show 8"));
+        // Ended while it holds the game frozen: time runs again.
+        Assert.Contains("time scale 1\n", Harness.After(output, "show 9"));
+        Assert.DoesNotContain("Lean Back Panel", Harness.After(output, "show 9"));
     }
 
     [Fact]
@@ -235,6 +272,29 @@ public class MenuTests
         skins.SelectSkin(1);
         skins.UnlockSelectedSkin(); // blue is already unlocked: nothing spent
         Assert.Equal((0, 400), (purchased, CurrencyManager.Instance.Currency));
+
+        Harness.Boot(P("selectedskin", "retired"));
+        Assert.Equal("red", VehicleSelectManager.Instance.SelectedItem.UniqueId); // a saved skin no longer sold: the first unlocked
+
+        // The carousel and its visuals, hidden and shown again, still follow the selection.
+        var carousel = new GameObject("Skin Select");
+        var controls = carousel.AddComponent<VehicleSelectControls>();
+        int lockedShown = 0;
+        Harness.Get<UnityEngine.Events.UnityEvent>(controls, "_onSelectedLockedItem").AddListener(() => lockedShown++);
+        var info = new GameObject("Skin Info");
+        info.SetActive(false);
+        var animator = info.AddComponent<Animator>();
+        Harness.Set(info.AddComponent<VehicleSelectVisuals>(), "_animator", animator);
+        info.SetActive(true);
+        Harness.Wait(0.02f);
+        carousel.SetActive(false);
+        info.SetActive(false);
+        carousel.SetActive(true);
+        info.SetActive(true);
+        controls.ShowNext();
+        Assert.Equal("blue", VehicleSelectManager.Instance.SelectedItem.UniqueId);
+        Assert.Equal(1, lockedShown);
+        Assert.True(animator.GetBool("Locked"));
     }
 
     [Fact]
@@ -270,5 +330,12 @@ public class MenuTests
         Assert.True(currency.SpendCurrency(115));
         Assert.Equal(0, currency.Currency);
         Assert.Equal(0, CurrencyManager.GetCurrentCurrency()); // saved
+
+        // An effect with its text and scale helper left unassigned finds them on its object.
+        var coins = new GameObject("Coins");
+        coins.AddComponent<TextMeshProScaleHelper>();
+        coins.AddComponent<TextMeshScaleUpdateEffect>().UpdateText("$70");
+        Harness.Wait(1.1f);
+        Assert.Equal("$70", coins.GetComponent<TMPro.TMP_Text>().text);
     }
 }

@@ -2,9 +2,12 @@
 // then the rules and branches they rest on.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
+using UnityEngine;
 using Xunit;
 
 public class PlayTests
@@ -102,6 +105,23 @@ public class PlayTests
         // RPM follows the acceleration time from the 1000 idle; sparks follow the speed (rate 2 per unit).
         Assert.True(float.Parse(Regex.Match(After(output, "inspect Engine Sound"), @"RPM on Engine Sound = (\d+)").Groups[1].Value) > 1000f);
         Assert.Contains("emission on rate 20", After(output, "inspect Sparks"));
+
+        // Sparks with no bike in their hierarchy emit nothing and raise nothing.
+        Harness.Boot();
+        new GameObject("Loose Sparks", typeof(ParticleSystem), typeof(SparksEffect));
+        TextWriter console = Console.Out;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        try
+        {
+            Harness.Wait(0.1f);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+
+        Assert.DoesNotContain("Exception", log.ToString());
     }
 
     [Fact]
@@ -122,6 +142,21 @@ public class PlayTests
         JArray splits = Splits(prefs);
         Assert.Contains(splits, s => (int)s["Row"] == 1 && (int)s["Column"] == 0);
         Assert.DoesNotContain(splits, s => (int)s["Column"] == 1);
+
+        // A row or zone left unassigned is passed over: the zone beside it still finishes.
+        Harness.Boot();
+        var manager = new GameObject("Checkpoints").AddComponent<CheckpointManager>();
+        var zone = new GameObject("Finish", typeof(BoxCollider)).AddComponent<TriggerZone>();
+        Type rowType = typeof(CheckpointManager).GetNestedType("CheckpointTriggers", BindingFlags.NonPublic);
+        Array rows = Array.CreateInstance(rowType, 2);
+        rows.SetValue(Activator.CreateInstance(rowType, true), 1);
+        Harness.Set(rows.GetValue(1), "_triggerZones", new TriggerZone[] { null, zone });
+        Harness.Set(manager, "_checkpoints", rows);
+        int finished = 0;
+        manager.OnLastCheckpointReached.AddListener((sender, args) => finished++);
+        manager.InitializeCheckpoints(new GameObject("Timer").AddComponent<Timer>(), WorldSettings.Instance.LevelCollections[0].Levels[0]);
+        zone.OnTriggerEntered.Invoke(zone, zone.GetComponent<Collider>());
+        Assert.Equal(1, finished);
     }
 
     [Fact]
@@ -213,6 +248,38 @@ public class PlayTests
         Assert.Equal("\"Completed\"", (string)saved["desert-1"]);
         Assert.Equal("\"Open\"", (string)saved["desert-3"]);
         Assert.Equal(3, Splits(prefs).Count);
+
+        // Fast within a unit of the death point, the bike stops, never goes back, and the sequence goes on;
+        // so it does for a bike that stopped short of the point.
+        Harness.Boot();
+        var bikeObject = new GameObject("Bike");
+        bikeObject.SetActive(false);
+        var bike = bikeObject.AddComponent<BikeController>();
+        var body = new GameObject("Body").AddComponent<Rigidbody>();
+        Harness.Set(bike, "_body", body);
+        Harness.Set(bike, "_frontWheel", new GameObject("Front").AddComponent<Rigidbody>());
+        Harness.Set(bike, "_backWheel", new GameObject("Back").AddComponent<Rigidbody>());
+        var deathPoint = new GameObject("Death Point").transform;
+        deathPoint.position = new Vector3(0.9f, 0f, 0f);
+        var sequenceObject = new GameObject("Sequence");
+        sequenceObject.SetActive(false);
+        var sequence = sequenceObject.AddComponent<GameOverSequence>();
+        Harness.Set(sequence, "_deathPoint", deathPoint);
+        Harness.Set(sequence, "_bikeController", bike);
+        sequenceObject.SetActive(true);
+        int reached = 0;
+        Harness.Get<UnityEngine.Events.UnityEvent>(sequence, "_onDeathPositionReached").AddListener(() => reached++);
+        body.velocity = new Vector3(20f, 0f, 0f);
+        sequence.MoveBikerToDeathPoint();
+        Harness.Wait(1f);
+        Assert.Equal(1, reached);
+        Assert.InRange(body.position.x, 0f, 0.9f);
+        Assert.Equal(0f, body.velocity.x);
+        Assert.True(body.isKinematic);
+        deathPoint.position = new Vector3(10f, 0f, 0f);
+        sequence.MoveBikerToDeathPoint();
+        Harness.Wait(1f);
+        Assert.Equal(2, reached);
     }
 
     [Fact]

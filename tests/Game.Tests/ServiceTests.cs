@@ -6,6 +6,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Firebase.RemoteConfig;
 using AdsStandIn = GoogleMobileAds.Api.AdsStandIn;
+using AdPosition = GoogleMobileAds.Api.AdPosition;
+using BannerView = GoogleMobileAds.Api.BannerView;
 using UnityEngine;
 using UnityEngine.Analytics;
 using UnityEngine.Purchasing;
@@ -92,13 +94,26 @@ public class ServiceTests
     }
 
     [Fact]
-    public void LinksOpenTheAndroidUrlElseTheDefault()
+    public void LinksOpenThePlatformsUrlElseTheDefaultAsAdUnitsTakeThePlatformsIds()
     {
         string output = Harness.Play("tap Privacy\ntap About\ntap Rate");
 
         Assert.Contains("OpenURL https://studio.example/android/privacy", Harness.After(output, "tap Privacy"));
         Assert.Contains("OpenURL https://studio.example/about", Harness.After(output, "tap About"));
         Assert.Contains("OpenURL https://studio.example/android/rate", Harness.After(output, "tap Rate"));
+
+        Harness.Boot();
+        try
+        {
+            Application.platform = RuntimePlatform.IPhonePlayer;
+            Assert.Equal("https://studio.example/ios/privacy https://studio.example/ios/about",
+                OtherSettings.PrivacyPolicyUrl + " " + OtherSettings.AboutUsUrl);
+            Assert.Equal("ca-app-pub-0000000000000000/5555555555", AdmobAdsSettings.Instance.InterstitialId);
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.Android;
+        }
     }
 
     [Fact]
@@ -163,7 +178,7 @@ public class ServiceTests
     }
 
     [Fact]
-    public void FailedInterstitialLoadIsRetriedUntilOneLoads()
+    public void FailedInterstitialLoadIsRetriedUntilOneLoadsAndAReplacedBannerLoadsAnew()
     {
         Harness.Boot();
         AdmobAdsManager ads = AdmobAdsManager.Instance;
@@ -176,6 +191,16 @@ public class ServiceTests
             AdsStandIn.FailLoads = false;
             Harness.Wait(0.1f);
             Assert.True(ads.IsInterstitialReady());
+
+            // Replaced while its load is in flight: the old view is destroyed and the new one loads.
+            ads.LoadBanner(GoogleMobileAds.Api.AdSize.MediumRectangle, AdPosition.Bottom);
+            ads.LoadBanner();
+            var old = Harness.Get<BannerView>(ads, "_bannerAd");
+            ads.LoadBanner(GoogleMobileAds.Api.AdSize.MediumRectangle, AdPosition.Top);
+            ads.LoadBanner();
+            Harness.Wait(0.1f);
+            Assert.True(Harness.Get<bool>(old, "Destroyed"));
+            Assert.True(Harness.Get<BannerView>(ads, "_bannerAd").IsLoaded());
         }
         finally
         {
@@ -272,9 +297,14 @@ public class ServiceTests
             Harness.Wait(0.1f);
             var bundle = Harness.Get<AssetBundle>(bundles, "_loadedBundle");
             Assert.Equal("Assets/Scenes/Forest 2.unity", Assert.Single(bundle.GetAllScenePaths()));
+            bundles.StartCoroutine(bundles.LoadAssetBundleForScene(remote)); // already loaded: not downloaded again
+            Harness.Wait(0.1f);
+            Assert.Same(bundle, Harness.Get<AssetBundle>(bundles, "_loadedBundle"));
 
             server.Dispose();
-            bundles.StartCoroutine(bundles.LoadAssetBundleForScene(remote));
+            var other = new LevelData();
+            Harness.Set(other, "_assetBundleUrl", "http://levels.studio.example/forest-3.bundle");
+            bundles.StartCoroutine(bundles.LoadAssetBundleForScene(other));
             Harness.Wait(0.1f);
             Assert.Same(bundle, Harness.Get<AssetBundle>(bundles, "_loadedBundle"));
         }
@@ -314,13 +344,31 @@ public class ServiceTests
 
             Harness.Wait(0.1f);
             Load("{\"error\": true, \"message\": \"Server busy\"}");
-            Load("{\"error\": false, \"promotions\": [{\"target\": \"https://studio.example/t\", \"banners\": {\"320x50\": \"http://promotion.studio.example/banners/320x50.png\"}}]}");
+            Load("<html>Bad gateway</html>"); // reported, and later loads still go
+            File.WriteAllText(promotions, "{\"error\": false, \"promotions\": [{\"target\": \"https://studio.example/t\", \"banners\": " +
+                "{\"320x50\": \"http://promotion.studio.example/banners/320x50.png\", \"320x100\": \"http://promotion.studio.example/banners/320x50.png\"}}]}");
+            // A medium banner on screen takes no ad of another size.
+            var medium = new GameObject("Medium Banner");
+            medium.SetActive(false);
+            InHouseBanner mediumBanner = medium.AddComponent<InHouseBanner>();
+            Harness.Set(mediumBanner, "_adSize", AdSize.MediumRectangle);
+            Harness.Set(mediumBanner, "_rawImage", medium.GetComponent<UnityEngine.UI.RawImage>());
+            Harness.Set(mediumBanner, "_button", medium.GetComponent<UnityEngine.UI.Button>());
+            medium.SetActive(true);
+            ads.LoadAd(AdSize.LargeMobileBanner); // a second size while the first is in flight
+            Load(null);
+            Texture2D first = ads[AdSize.MobileLeaderboard].Texture2D;
+            Load(null);
             server.Dispose();
             Load(null);
 
-            Assert.Equal(new[] { "No inventory.", "Server busy", "Cannot connect to destination host" }, failures);
-            Assert.Equal("https://studio.example/t", Assert.Single(loaded).Url);
+            Assert.Equal(new[] { "No inventory.", "Server busy", "The server response could not be deserialize.", "Cannot connect to destination host" }, failures);
+            Assert.Equal(3, loaded.Count);
+            Assert.Equal("https://studio.example/t", loaded[0].Url);
             Assert.Equal("320x50.png", loaded[0].Texture2D.name);
+            Assert.True(ads.IsAdReady(AdSize.LargeMobileBanner));
+            Assert.Null(medium.GetComponent<UnityEngine.UI.RawImage>().texture);
+            Assert.True(first == null && ads[AdSize.MobileLeaderboard].Texture2D != null); // the refreshed banner's old texture is released
         }
         finally
         {
