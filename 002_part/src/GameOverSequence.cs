@@ -113,14 +113,12 @@ public class GameOverSequence : MonoBehaviour
         // point, or once the bike no longer moves towards it.
         float distance = _deathPoint.position.x - bikeRigidbody.position.x;
 
-        Vector3 v = bikeRigidbody.velocity;
-
         while (Mathf.Abs(distance) > 0.5f && distance * bikeRigidbody.velocity.x > 0f)
         {
             yield return new WaitForFixedUpdate();
 
             // The body's own velocity of this step, so gravity and bounces stay in y and z.
-            v = bikeRigidbody.velocity;
+            Vector3 v = bikeRigidbody.velocity;
 
             if (Mathf.Abs(v.x) > 5.0f)
             {

@@ -108,14 +108,16 @@ public class StoreAnalytics : SingletonMonoBehaviour<StoreAnalytics>
 
 		foreach (var currentSequence in new List<PurchaseSequence>(_purchaseSequences))
 		{
+			var isOtherProduct = currentSequence.Product == null || currentSequence.Product.Cost != costData;
+
 			// An open currency attempt of another product is logged; this product's own goes on.
-			if (currentSequence.IsCurrencyBased && (currentSequence.Product == null || currentSequence.Product.Cost != costData))
+			if (currentSequence.IsCurrencyBased && isOtherProduct)
 			{
 				currentSequence.LogSequence();
 				_purchaseSequences.Remove(currentSequence);
 			}
 
-			if (currentSequence.Product == null || currentSequence.Product.Cost != costData)
+			if (isOtherProduct)
 			{
 				continue;
 			}
