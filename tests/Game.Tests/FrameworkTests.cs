@@ -39,16 +39,6 @@ public class FrameworkTests
     private static float Num(string text, string pattern) =>
         float.Parse(Regex.Match(text, pattern).Groups[1].Value, CultureInfo.InvariantCulture);
 
-    private static T Add<T>(GameObject go, params object[] fields) where T : Component
-    {
-        go.SetActive(false);
-        var component = go.AddComponent<T>();
-        for (int i = 0; i + 1 < fields.Length; i += 2)
-            Harness.Set(component, (string)fields[i], fields[i + 1]);
-        go.SetActive(true);
-        return component;
-    }
-
     private static RectTransform Rect(Transform parent, float width, float x = 0f)
     {
         var go = new GameObject("UI");
@@ -88,7 +78,7 @@ public class FrameworkTests
     {
         Harness.Boot();
         var logo = new GameObject("Logo");
-        var scale = Add<ScaleTween>(logo, "_target", logo.transform, "_scale", 2f * Vector3.one, "_tweenSettings", Settings(1f));
+        var scale = Harness.Add<ScaleTween>(logo, "_target", logo.transform, "_scale", 2f * Vector3.one, "_tweenSettings", Settings(1f));
         float After(float seconds) { Harness.Wait(seconds); return logo.transform.localScale.x; }
         Harness.Wait(0.5f);
         scale.PlayTweenForward();
@@ -104,7 +94,7 @@ public class FrameworkTests
         Assert.Equal(1.4f, After(0.4f), 2);
 
         var image = new GameObject("Background").AddComponent<RawImage>();
-        Add<TextureOffsetTween>(image.gameObject, "_target", image, "_textureOffset", new Vector2(1f, 0f), "_tweenSettings", Settings(10f));
+        Harness.Add<TextureOffsetTween>(image.gameObject, "_target", image, "_textureOffset", new Vector2(1f, 0f), "_tweenSettings", Settings(10f));
         Harness.Wait(1f);
         Assert.Equal(0.1f, image.materialForRendering.mainTextureOffset.x, 2);
     }
@@ -151,7 +141,7 @@ public class FrameworkTests
 
         var go = new GameObject("Animated");
         var animator = go.AddComponent<Animator>();
-        var animated = Add<PopupVisuals>(go, "_animator", animator, "_showAnimatorBool", "Shown");
+        var animated = Harness.Add<PopupVisuals>(go, "_animator", animator, "_showAnimatorBool", "Shown");
         animated.Show();
         Assert.True(animator.GetBool("Shown"));
         animated.Hide();
@@ -236,7 +226,7 @@ public class FrameworkTests
         RectTransform header = Rect(null, 1000f), title = Rect(header, 0f), left = Rect(header, 200f, 100f), right = Rect(header, 200f, -100f);
         left.anchorMin = left.anchorMax = new Vector2(0f, 0.5f);
         right.anchorMin = right.anchorMax = new Vector2(1f, 0.5f);
-        Add<AnchorToSiblings>(title.gameObject, "_leftSibling", left, "_rightSibling", right);
+        Harness.Add<AnchorToSiblings>(title.gameObject, "_leftSibling", left, "_rightSibling", right);
         Assert.Equal((0.2f, 0.8f), (title.anchorMin.x, title.anchorMax.x));
         left.sizeDelta = new Vector2(300f, 100f);
         title.sizeDelta = Vector2.one;
@@ -247,14 +237,14 @@ public class FrameworkTests
         content.anchorMax = Vector2.one;
         for (int i = 0; i < 4; i++)
             Rect(content, 100f);
-        Add<AdjustScrollView>(content.gameObject, "_padding", 10f, "_spacing", 5f, "_parent", strip, "_contentContainer", content);
+        Harness.Add<AdjustScrollView>(content.gameObject, "_padding", 10f, "_spacing", 5f, "_parent", strip, "_contentContainer", content);
         Assert.Equal(435f, content.rect.width);
 
         RectTransform viewport = Rect(null, 600f), menuRect = Rect(viewport, 600f);
         var items = new List<ScrollingMenuItem>();
         for (int i = 0; i < 4; i++)
             items.Add(Rect(menuRect, 200f).gameObject.AddComponent<ScrollingMenuItem>());
-        var menu = Add<ScrollingMenuLayout>(menuRect.gameObject, "_spacing", 20f);
+        var menu = Harness.Add<ScrollingMenuLayout>(menuRect.gameObject, "_spacing", 20f);
         Assert.Equal(860f, menuRect.rect.width);
         float Off(int i) => items[i].transform.position.x - viewport.position.x;
 

@@ -45,10 +45,7 @@ public class MenuTests
         bikeObject.SetActive(false);
         var bike = bikeObject.AddComponent<BikeController>();
         Harness.Set(bike, "_body", new GameObject("Body").AddComponent<Rigidbody>());
-        var counterObject = new GameObject("Stunts");
-        counterObject.SetActive(false);
-        Harness.Set(counterObject.AddComponent<StuntCounter>(), "_bikeController", bike);
-        counterObject.SetActive(true);
+        Harness.Add<StuntCounter>(new GameObject("Stunts"), "_bikeController", bike);
         Harness.Wait(0.02f);
         int Counters() => ((Delegate)typeof(SceneManager).GetField("activeSceneChanged", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null))
             ?.GetInvocationList().Count(d => d.Target is StuntCounter) ?? 0;
@@ -78,9 +75,7 @@ public class MenuTests
         var button = new GameObject("Level desert-2");
         var deaths = new GameObject("Deaths desert-2").AddComponent<DeathCountVisuals>();
         deaths.transform.SetParent(button.transform);
-        button.SetActive(false);
-        Harness.Set(button.AddComponent<LevelInformationProvider>(), "_levelId", "desert-2");
-        button.SetActive(true);
+        Harness.Add<LevelInformationProvider>(button, "_levelId", "desert-2");
         Harness.Wait(0.02f);
         Assert.Equal("desert-2", deaths.LevelId);
     }
@@ -282,10 +277,8 @@ public class MenuTests
         int lockedShown = 0;
         Harness.Get<UnityEngine.Events.UnityEvent>(controls, "_onSelectedLockedItem").AddListener(() => lockedShown++);
         var info = new GameObject("Skin Info");
-        info.SetActive(false);
         var animator = info.AddComponent<Animator>();
-        Harness.Set(info.AddComponent<VehicleSelectVisuals>(), "_animator", animator);
-        info.SetActive(true);
+        Harness.Add<VehicleSelectVisuals>(info, "_animator", animator);
         Harness.Wait(0.02f);
         carousel.SetActive(false);
         info.SetActive(false);
@@ -305,10 +298,7 @@ public class MenuTests
         Assert.Equal(100, currency.Currency); // the initial amount when nothing is saved
         var label = new GameObject("Multiplier");
         label.AddComponent<Text>();
-        var widgetObject = new GameObject("Widget");
-        widgetObject.SetActive(false);
-        Harness.Set(widgetObject.AddComponent<CurrencyWidget>(), "_currencyMultiplierText", label.AddComponent<TextField>());
-        widgetObject.SetActive(true);
+        Harness.Add<CurrencyWidget>(new GameObject("Widget"), "_currencyMultiplierText", label.AddComponent<TextField>());
         int events = 0;
         currency.NotEnoughCurrencyEvent.AddListener(() => events++);
 

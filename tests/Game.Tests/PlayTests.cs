@@ -261,12 +261,7 @@ public class PlayTests
         Harness.Set(bike, "_backWheel", new GameObject("Back").AddComponent<Rigidbody>());
         var deathPoint = new GameObject("Death Point").transform;
         deathPoint.position = new Vector3(0.9f, 0f, 0f);
-        var sequenceObject = new GameObject("Sequence");
-        sequenceObject.SetActive(false);
-        var sequence = sequenceObject.AddComponent<GameOverSequence>();
-        Harness.Set(sequence, "_deathPoint", deathPoint);
-        Harness.Set(sequence, "_bikeController", bike);
-        sequenceObject.SetActive(true);
+        var sequence = Harness.Add<GameOverSequence>(new GameObject("Sequence"), "_deathPoint", deathPoint, "_bikeController", bike);
         int reached = 0;
         Harness.Get<UnityEngine.Events.UnityEvent>(sequence, "_onDeathPositionReached").AddListener(() => reached++);
         body.velocity = new Vector3(20f, 0f, 0f);

@@ -349,12 +349,8 @@ public class ServiceTests
                 "{\"320x50\": \"http://promotion.studio.example/banners/320x50.png\", \"320x100\": \"http://promotion.studio.example/banners/320x50.png\"}}]}");
             // A medium banner on screen takes no ad of another size.
             var medium = new GameObject("Medium Banner");
-            medium.SetActive(false);
-            InHouseBanner mediumBanner = medium.AddComponent<InHouseBanner>();
-            Harness.Set(mediumBanner, "_adSize", AdSize.MediumRectangle);
-            Harness.Set(mediumBanner, "_rawImage", medium.GetComponent<UnityEngine.UI.RawImage>());
-            Harness.Set(mediumBanner, "_button", medium.GetComponent<UnityEngine.UI.Button>());
-            medium.SetActive(true);
+            Harness.Add<InHouseBanner>(medium, "_adSize", AdSize.MediumRectangle, "_rawImage", medium.AddComponent<UnityEngine.UI.RawImage>(),
+                "_button", medium.AddComponent<UnityEngine.UI.Button>());
             ads.LoadAd(AdSize.LargeMobileBanner); // a second size while the first is in flight
             Load(null);
             Texture2D first = ads[AdSize.MobileLeaderboard].Texture2D;
