@@ -20,17 +20,17 @@ public class SpinnerTween : BaseTween
     /// </summary>
     void Setup()
     {
-        var _sequence = DOTween.Sequence();
-        _sequence.AppendCallback(() => { _target.fillClockwise = _clockwise; });
+        var sequence = DOTween.Sequence();
+        sequence.AppendCallback(() => { _target.fillClockwise = _clockwise; });
         // Only the ease is set on each inner step; loops and the other settings apply to the whole
         // sequence below.
-        _sequence.Append(_target.DOFillAmount(1, _tweenSettings.Duration).SetEase(_tweenSettings.Ease));
-        _sequence.AppendInterval(_pause);
-        _sequence.AppendCallback(() => { _target.fillClockwise = !_clockwise; });
-        _sequence.Append(_target.DOFillAmount(0, _tweenSettings.Duration).SetEase(_tweenSettings.Ease));
-        _sequence.AppendInterval(_pause);
-        _sequence.SetAs(_tweenSettings);
-        _tween = _sequence;
+        sequence.Append(_target.DOFillAmount(1, _tweenSettings.Duration).SetEase(_tweenSettings.Ease));
+        sequence.AppendInterval(_pause);
+        sequence.AppendCallback(() => { _target.fillClockwise = !_clockwise; });
+        sequence.Append(_target.DOFillAmount(0, _tweenSettings.Duration).SetEase(_tweenSettings.Ease));
+        sequence.AppendInterval(_pause);
+        sequence.SetAs(_tweenSettings);
+        _tween = sequence;
     }
 
     protected override void PlayTweenForward(bool force)

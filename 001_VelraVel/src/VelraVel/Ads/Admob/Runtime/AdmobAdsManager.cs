@@ -314,18 +314,18 @@ namespace VelraVel.Ads.Admob.Runtime
             var ratio = Screen.dpi > 0 ? Screen.dpi / 160f : 1f;
             // The horizontal offset is 2.5% of the screen width, in dp. For example, 1080 px at
             // ratio 2 gives 1080 × 0.025 / 2 = 13.5, cast to 13.
-            var width = Screen.width * 0.025f / ratio;
+            var x = Screen.width * 0.025f / ratio;
             // Pixels left after subtracting the rectangle height at this density. For example,
             // 1920 − 2 × 250 = 1420, then /2 = 710, then /2 = 355 dp, which places the rectangle
             // vertically centred.
-            var height = Screen.height - ratio * AdSize.MediumRectangle.Height;
-            height = height / 2; // To convert to the top half
-            height = height / ratio; // To convert to the similar units to width (dp)
+            var y = Screen.height - ratio * AdSize.MediumRectangle.Height;
+            y = y / 2; // To convert to the top half
+            y = y / ratio; // To convert to the similar units to x (dp)
 
             // The banner is created only when it is enabled and has an id. Otherwise _bannerAd
             // stays null and every banner call below does nothing.
             if (_settings.ShowBanner && !string.IsNullOrEmpty(_settings.BannerId))
-                _bannerAd = new BannerView(_settings.BannerId, AdSize.MediumRectangle, (int)width, (int)height);
+                _bannerAd = new BannerView(_settings.BannerId, AdSize.MediumRectangle, (int)x, (int)y);
 
             if (_bannerAd != null)
             {

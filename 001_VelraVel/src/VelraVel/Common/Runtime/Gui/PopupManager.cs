@@ -41,7 +41,7 @@ namespace VelraVel.Common.Runtime.Gui
         /// Returns null when no prefab exists at the path. Copying the prefab name keeps the
         /// "(Clone)" suffix off the instance.
         /// </summary>
-        private static PopupVisuals InstanciatePopupVisuals(string resourcePath)
+        private static PopupVisuals InstantiatePopupVisuals(string resourcePath)
         {
             PopupVisuals popupVisualsPrefab = Resources.Load<PopupVisuals>(resourcePath);
             if (popupVisualsPrefab == null)
@@ -73,7 +73,7 @@ namespace VelraVel.Common.Runtime.Gui
 
                 if (popupVisuals == null)
                 {
-                    popupVisuals = InstanciatePopupVisuals(resourcePath);
+                    popupVisuals = InstantiatePopupVisuals(resourcePath);
                     if (popupVisuals == null)
                     {
                         return null;
@@ -84,7 +84,7 @@ namespace VelraVel.Common.Runtime.Gui
             }
             else
             {
-                popupVisuals = InstanciatePopupVisuals(resourcePath);
+                popupVisuals = InstantiatePopupVisuals(resourcePath);
                 // A path with no prefab gives null, which is neither pooled nor placed.
                 if (popupVisuals == null)
                 {

@@ -43,9 +43,9 @@ namespace VelraVel.Common.Runtime.Gui.Layouts
 
             float paddingConstraints = 2*_padding;
             float spacingConstraints = (childCount - 1)*_spacing;
-            float childsConstraints = childCount*childWidth;
+            float childrenConstraints = childCount*childWidth;
 
-            float contentWidth = paddingConstraints + spacingConstraints + childsConstraints - parentWidth;
+            float contentWidth = paddingConstraints + spacingConstraints + childrenConstraints - parentWidth;
 
             _contentContainer.sizeDelta = new Vector2(contentWidth, _contentContainer.sizeDelta.y);
         }
