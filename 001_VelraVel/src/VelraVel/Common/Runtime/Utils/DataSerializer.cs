@@ -25,9 +25,7 @@ namespace VelraVel.Common.Runtime.Utils
         {
             fsData data = fsJsonParser.Parse(dataToDeserialize);
             T deserialized = new T();
-            fsResult result = Serializer.TryDeserialize(data, ref deserialized);
-
-            result.AssertSuccessWithoutWarnings();
+            Serializer.TryDeserialize(data, ref deserialized).AssertSuccessWithoutWarnings();
 
             return deserialized;
         }

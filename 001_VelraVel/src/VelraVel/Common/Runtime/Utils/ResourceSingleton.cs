@@ -29,8 +29,7 @@ namespace VelraVel.Common.Runtime.Utils
         {
             // The attribute is looked up on every Instance access, even once the asset is already
             // loaded.
-            Attribute attribute = Attribute.GetCustomAttribute(typeof(T), typeof(ResourceSingletonAttribute));
-            ResourceSingletonAttribute resourceSingletonAttribute = attribute as ResourceSingletonAttribute;
+            ResourceSingletonAttribute resourceSingletonAttribute = Attribute.GetCustomAttribute(typeof(T), typeof(ResourceSingletonAttribute)) as ResourceSingletonAttribute;
             // Loading happens only in play mode, and only while no instance is cached, so a loaded
             // asset is reused.
             if (UnityEngine.Application.isPlaying && _instance == null)
