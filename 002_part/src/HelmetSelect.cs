@@ -8,7 +8,7 @@ public class HelmetSelect : MonoBehaviour
     [SerializeField]
     private Transform _previewContainer;
 
-    string _previewHelemtId;
+    string _previewHelmetId;
 
     /// <summary>
     /// Shows the helmet matching uniqueId, reusing an existing preview child whose name matches the
@@ -39,15 +39,15 @@ public class HelmetSelect : MonoBehaviour
 
         // Remembered only once the id matches a collection item, so equipping never stores an
         // unknown id.
-        _previewHelemtId = uniqueId;
+        _previewHelmetId = uniqueId;
 
         //if we don't we need to instantiate it
-        bool preview_found = false;
+        bool previewFound = false;
         foreach (Transform preview in _previewContainer)
         {
             if (preview.name.Equals(selectedHelmetItem.Helmet.name))
             {
-                preview_found = true;
+                previewFound = true;
                 preview.gameObject.SetActive(true);
             }
             else
@@ -56,7 +56,7 @@ public class HelmetSelect : MonoBehaviour
             }
         }
 
-        if (preview_found)
+        if (previewFound)
             return;
 
         // The copy takes the asset's name, without "(Clone)", so later calls find it.
@@ -73,9 +73,9 @@ public class HelmetSelect : MonoBehaviour
     /// </summary>
     public void EquipPreviewHelmet()
     {
-        if (string.IsNullOrEmpty(_previewHelemtId))
+        if (string.IsNullOrEmpty(_previewHelmetId))
             return;
 
-        HelmetVisuals.HelmetId = _previewHelemtId;
+        HelmetVisuals.HelmetId = _previewHelmetId;
     }
 }

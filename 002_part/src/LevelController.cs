@@ -304,7 +304,7 @@ public class LevelController : ScreenController
         }
 
         // With no checkpoint reached, a checkpoint restart is a full restart.
-        if (_spawnController.NumberOfChecpointActivated == 0)
+        if (_spawnController.NumberOfCheckpointActivated == 0)
         {
             RestartLevel();
             return;

@@ -21,8 +21,8 @@ public class LoadMainMenu : MonoBehaviour
 
         if(_button != null)
         {
-            _button.onClick.RemoveListener(OnButtonCliked);
-            _button.onClick.AddListener(OnButtonCliked);
+            _button.onClick.RemoveListener(OnButtonClicked);
+            _button.onClick.AddListener(OnButtonClicked);
         }
     }
     private void InitializeSerializedFields()
@@ -33,7 +33,7 @@ public class LoadMainMenu : MonoBehaviour
         }
     }
 
-    private void OnButtonCliked()
+    private void OnButtonClicked()
     {
         _levelManager.LoadMainMenu();
     }

@@ -23,7 +23,7 @@ public class ReloadLevelButton : MonoBehaviour
         
         if(_button != null)
         {
-            _button.onClick.AddListener(OnButtonCliked);
+            _button.onClick.AddListener(OnButtonClicked);
         }
     }
 
@@ -37,7 +37,7 @@ public class ReloadLevelButton : MonoBehaviour
         _levelManager.OnLevelsInitialized -= OnLevelsInitialized;
         if(_button != null)
         {
-            _button.onClick.RemoveListener(OnButtonCliked);
+            _button.onClick.RemoveListener(OnButtonClicked);
         }
     }
 
@@ -60,7 +60,7 @@ public class ReloadLevelButton : MonoBehaviour
     /// <summary>
     /// A click made before initialisation is remembered and the reload runs in OnLevelsInitialized.
     /// </summary>
-    private void OnButtonCliked()
+    private void OnButtonClicked()
     {
         if(!_levelManager.Initialized)
         {

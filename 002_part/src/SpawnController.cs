@@ -21,7 +21,7 @@ public class SpawnController : MonoBehaviour
     private List<SimpleTransform> _bodyPoses;
     private Checkpoint _lastCheckpoint;
 
-    public int NumberOfChecpointActivated => _checkpointManager != null ? _checkpointManager.NumberOfCheckpointActivated : 0;
+    public int NumberOfCheckpointActivated => _checkpointManager != null ? _checkpointManager.NumberOfCheckpointActivated : 0;
 
     /// <summary>
     /// Records where the bike starts and how its body and wheels sit under it, so a respawn can
