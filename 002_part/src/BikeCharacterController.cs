@@ -59,12 +59,12 @@ public class BikeCharacterController : MonoBehaviour
             return;
         }
 
-        var distanceBetweenBotPositions = (Vector3.Distance(_activeHipPositionWeight.position, _backwardHipPositionWeight.position));
-        var totalDistance = Vector3.Distance(_activeHipPositionWeight.position, _forwardHipPositionWeight.position) + distanceBetweenBotPositions;
+        var distanceToBackPosition = (Vector3.Distance(_activeHipPositionWeight.position, _backwardHipPositionWeight.position));
+        var totalDistance = Vector3.Distance(_activeHipPositionWeight.position, _forwardHipPositionWeight.position) + distanceToBackPosition;
         // Share of the hip's distance to the back point in the sum of distances to both points;
         // e.g. 0.3 to back and 0.7 to front gives 0.3. If the three points coincide the sum is
         // zero and the division gives NaN.
-        var percentageWeight = Mathf.Clamp01(distanceBetweenBotPositions / totalDistance);
+        var percentageWeight = Mathf.Clamp01(distanceToBackPosition / totalDistance);
 
         _bikerPositionAnimations.UpdatePositionsWithPercentage(percentageWeight);
     }
@@ -107,7 +107,7 @@ public class BikeCharacterController : MonoBehaviour
         Physics.IgnoreLayerCollision(9, 0, true);
 
         // Parented to this object so LinkCharacter's child lookups find the new rider.
-        _characterContainer = Instantiate(_characterPrefab, transform) as GameObject;
+        _characterContainer = Instantiate(_characterPrefab, transform);
         
         if (_characterContainer == null)
         {

@@ -196,8 +196,8 @@ public class LevelCollection
 
         if(levelIndex > 0 && _levelAccessibility == LevelCollectionAccessibility.LevelUnlockedOnPreviousLevelCompletion)
         {
-            var levelAhead = _levels[levelIndex - 1];
-			return levelAhead.Completed ? LevelCompletionData.Status.Open : LevelCompletionData.Status.Locked;
+            var previousLevel = _levels[levelIndex - 1];
+			return previousLevel.Completed ? LevelCompletionData.Status.Open : LevelCompletionData.Status.Locked;
         }
         return LevelCompletionData.Status.Locked;
     }

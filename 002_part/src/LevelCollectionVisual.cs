@@ -87,10 +87,10 @@ public class LevelCollectionVisual : MonoBehaviour
             return;
         }
         
-        LevelData lastPlayedLevel = _levelCollection.LastUnlockedLevel;
-        if (lastPlayedLevel == null || lastPlayedLevel.Completed == true)
+        LevelData levelToSelect = _levelCollection.LastUnlockedLevel;
+        if (levelToSelect == null || levelToSelect.Completed == true)
         {
-            lastPlayedLevel = _levelCollection.Levels[0];
+            levelToSelect = _levelCollection.Levels[0];
         }
 
         //find the correct button, it needs to be added in the level menu
@@ -99,11 +99,11 @@ public class LevelCollectionVisual : MonoBehaviour
             if (!item.IsSelectable)
                 continue;
 
-            LevelInformationProvider p = item.GetComponent<LevelInformationProvider>();
-            if (p == null)
+            LevelInformationProvider provider = item.GetComponent<LevelInformationProvider>();
+            if (provider == null)
                 continue;
 
-            if (p.LevelId != lastPlayedLevel.UniqueId)
+            if (provider.LevelId != levelToSelect.UniqueId)
                 continue;
 
             _levelMenu.SelectItem(item);

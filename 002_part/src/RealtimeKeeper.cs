@@ -16,7 +16,7 @@ public class RealtimeKeeper : ResourceSingleton<RealtimeKeeper>
 	public IRealtime[] Realtimes => _realtimes;
 
 	[RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.AfterSceneLoad)]
-	private static void CreateScriptableManagerEvents()
+	private static void InitialiseOnLoad()
 	{
 		Instance.Initialise();
 	}

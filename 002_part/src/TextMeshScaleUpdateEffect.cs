@@ -105,8 +105,8 @@ public class TextMeshProScaleHelper : MonoBehaviour
             // Corners 0 and 2 are opposite corners of the quad, so their average is the
             // character's centre, the pivot for scaling. With corners (0,0) and (10,20) the pivot
             // is (5,10).
-            Vector2 charMidBasline = (srcVertices[vertexIndex + 0] + srcVertices[vertexIndex + 2]) / 2;
-            Vector3 offset = charMidBasline;
+            Vector2 charCentre = (srcVertices[vertexIndex + 0] + srcVertices[vertexIndex + 2]) / 2;
+            Vector3 offset = charCentre;
 
             Vector3[] destVertices = textInfo.meshInfo[materialIndex].vertices;
             // Moving to the pivot, scaling, then moving back makes each glyph grow in place
