@@ -102,7 +102,7 @@ public class EngineSoundEffects : MonoBehaviour
         // Maps the curve value onto the RPM range, e.g. 0.5 with 1000 to 9000 gives 5000.
         var rpm = percentageRpm * (_minMaxRpm.y - _minMaxRpm.x) + _minMaxRpm.x;
 
-        AkSoundEngine.SetRTPCValue(_rpmValueName, (float)rpm, gameObject);
+        AkSoundEngine.SetRTPCValue(_rpmValueName, rpm, gameObject);
     }
 
     private void InitializeSerializedFields()
@@ -131,7 +131,7 @@ public class EngineSoundEffects : MonoBehaviour
         // acceleration time.
         _accelerationTime = 0f;
 
-        AkSoundEngine.SetRTPCValue(_rpmValueName, (float)rpm, gameObject);
+        AkSoundEngine.SetRTPCValue(_rpmValueName, rpm, gameObject);
     }
     #endregion
 

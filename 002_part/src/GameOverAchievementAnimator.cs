@@ -1,3 +1,4 @@
+using System;
 using VelraVel.Common.Runtime.Utils;
 using UnityEngine;
 
@@ -45,7 +46,7 @@ public class GameOverAchievementAnimator : GameOverComponent
             return;
         
         // Seconds are converted to 100-nanosecond ticks, e.g. 12.5 s becomes 125,000,000.
-        _timeAchievement = levelController.LevelReward.GetAchievementPercentageForTime((long)(t * 10000000f));
+        _timeAchievement = levelController.LevelReward.GetAchievementPercentageForTime((long)(t * TimeSpan.TicksPerSecond));
 
         // An inactive animator gets the value later from OnEnable.
         if (_animator.gameObject.activeInHierarchy)

@@ -1,3 +1,4 @@
+using System;
 using VelraVel.Common.Runtime.Utils;
 using UnityEngine;
 
@@ -28,7 +29,7 @@ public class GameOverRewardText : GameOverComponent
         }
 
         // Uses the current run time, not the best time, to decide the payout.
-        float achievementPercentage = levelController.LevelReward.GetAchievementPercentageForTime((long)(levelController.CurrentTime * 10000000f));
+        float achievementPercentage = levelController.LevelReward.GetAchievementPercentageForTime((long)(levelController.CurrentTime * TimeSpan.TicksPerSecond));
         _totalRewardEarned = levelController.LevelReward.GetRewardForAchievement(achievementPercentage);
 
         if (_rewardsEarnedTextfield != null)

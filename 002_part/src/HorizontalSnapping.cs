@@ -65,11 +65,11 @@ public class HorizontalSnapping : MonoBehaviour, IEndDragHandler
 
         for (int i = 0; i < childCount; ++i)
         {
-            _scrollRect.horizontalNormalizedPosition = childCount > 1 ? (float)i / (float)(childCount - 1) : 0f;
+            _scrollRect.horizontalNormalizedPosition = childCount > 1 ? (float)i / (childCount - 1) : 0f;
 
             _positions.Add(_grid.transform.localPosition.x);
         }
-        _scrollRect.horizontalNormalizedPosition = childCount > 1 ? (float)_startItemIndex / (float)(childCount - 1) : 0f;
+        _scrollRect.horizontalNormalizedPosition = childCount > 1 ? (float)_startItemIndex / (childCount - 1) : 0f;
         // Pagination needs one Toggle child per item, indexed like the grid.
         _pagination.transform.GetChild(_startItemIndex).GetComponent<Toggle>().isOn = true;
     }

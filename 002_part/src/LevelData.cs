@@ -23,7 +23,7 @@ public class LevelData
     /// <summary>
     /// Build index taken from the scene reference through its int conversion.
     /// </summary>
-    public int BuildIndex{ get { return (int)_scene; } }
+    public int BuildIndex{ get { return _scene; } }
     public int CostToPlay{get{return _costToPlay;}}
     public bool Locked{ get { return _completionStatus.Locked; } }
     public bool Completed { get { return _completionStatus.Completed; } }

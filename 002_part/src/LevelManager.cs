@@ -159,8 +159,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 
 			// On the last collection GetNextLevelCollection returns the current one, so the player
 			// stays in it.
-			var nextLevelCollection = GetNextLevelCollection();
-			CurrentLevelCollection = nextLevelCollection;
+			CurrentLevelCollection = GetNextLevelCollection();
 		}
 
 		if (CurrentLevelData == null)
@@ -372,7 +371,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 
 		_loadingLevel = true;
 
-		yield return SceneManager.LoadSceneAsync((int)ResourceSingleton<WorldSettings>.Instance.LoadingScene,
+		yield return SceneManager.LoadSceneAsync(ResourceSingleton<WorldSettings>.Instance.LoadingScene,
 			LoadSceneMode.Additive);
 
 		AsyncOperation sceneLoading;
@@ -391,7 +390,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 			{
 				Debug.Log($"Download failed {www.error}");
 				_loadingLevel = false;
-				StartCoroutine(LoadSceneCoroutine((int)_worldSettings.MainMenu));
+				StartCoroutine(LoadSceneCoroutine(_worldSettings.MainMenu));
 				yield break;
 			}
 
@@ -404,9 +403,9 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 
 			if (_assetBundle == null || !_assetBundle.isStreamedSceneAssetBundle)
 			{
-				Debug.Log($"Bundle null or not scene");
+				Debug.Log("Bundle null or not scene");
 				_loadingLevel = false;
-				StartCoroutine(LoadSceneCoroutine((int)_worldSettings.MainMenu));
+				StartCoroutine(LoadSceneCoroutine(_worldSettings.MainMenu));
 				yield break;
 			}
 
@@ -453,7 +452,7 @@ public class LevelManager : SingletonMonoBehaviour<LevelManager>
 
 		_loadingLevel = true;
 
-		yield return SceneManager.LoadSceneAsync((int)ResourceSingleton<WorldSettings>.Instance.LoadingScene,
+		yield return SceneManager.LoadSceneAsync(ResourceSingleton<WorldSettings>.Instance.LoadingScene,
 			LoadSceneMode.Additive);
 
 		var sceneLoading = SceneManager.LoadSceneAsync(sceneIndex);

@@ -61,7 +61,7 @@ public class LevelReward
             var achievement = _achievements[i];
             if(timeInTicks <= achievement.TimeInTicks)
             {
-                percentage =  (float)(i+1) / (float) _achievements.Count;
+                percentage =  (float)(i+1) / _achievements.Count;
                 Debug.Log("Percentage =  " + percentage+ "( "+(i+1)+" / achievemnt count: " + _achievements.Count + ") for time smaller than " + achievement.TimeInTicks);
             }
         }

@@ -24,8 +24,7 @@ public class StuntCounter : MonoBehaviour {
         // hooked up, but Update still runs and raises the flip events.
         if (!levelManager.Initialized)
             return;
-        LevelData levelData  = levelManager.CurrentLevelData;
-        this._stuntCount         = new LevelStuntCount(levelData.UniqueId);
+        this._stuntCount = new LevelStuntCount(levelManager.CurrentLevelData.UniqueId);
         SceneManager.activeSceneChanged += OnActiveSceneChanged;
     }
 

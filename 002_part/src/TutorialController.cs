@@ -1,6 +1,3 @@
-/// <summary>
-/// Tutorial Controller.
-/// </summary>
 using System;
 using System.Collections;
 using Rewired;
